@@ -1,0 +1,29 @@
+// Stand-in support, not a replaced library: the settings that point a run of the stand-ins somewhere.
+// They are environment variables, read here and nowhere else; tests set the properties directly.
+using System;
+using System.IO;
+
+namespace StandIn
+{
+    public static class HostSettings
+    {
+        static string Home => Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+
+        /// <summary>VELTEVEX_DATA_DIR: the phone's app data folder (settings, local store, files).</summary>
+        public static string DataFolder { get; set; } =
+            Environment.GetEnvironmentVariable("VELTEVEX_DATA_DIR") ?? Path.Combine(Home, ".veltevex", "phone");
+
+        /// <summary>VELTEVEX_BACKEND_DIR: where the in-process app backend keeps its tables.</summary>
+        public static string BackendFolder { get; set; } =
+            Environment.GetEnvironmentVariable("VELTEVEX_BACKEND_DIR") ?? Path.Combine(Home, ".veltevex", "backend");
+
+        /// <summary>VELTEVEX_OFFLINE=1: the phone has no network.</summary>
+        public static bool Offline { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_OFFLINE") == "1";
+
+        public static string EnsureFolder(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+    }
+}
