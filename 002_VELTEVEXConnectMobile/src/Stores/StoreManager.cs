@@ -177,11 +177,10 @@ namespace VELTEVEX.Connect.Mobile.Stores
                 InitializingSemaphore.Release();
             }
 
-            // Runs only after the semaphore is released, and only returns once the loop ends, so
-            // the first caller's await lasts until background sync is cancelled or fails. It also
-            // runs when initialization failed, in which case each pass retries InitializeAsync
-            // through SyncAllAsync.
-            await StartBackgroundSync().ConfigureAwait(false);
+            // Started after the semaphore is released and not awaited, so the caller goes on while
+            // the loop runs; only one loop runs. It also starts when initialization failed, in
+            // which case each pass retries InitializeAsync through SyncAllAsync.
+            if (_cts == null) Task.Run(StartBackgroundSync);
         }
 
         private async Task BackgroundSync(CancellationToken ct)

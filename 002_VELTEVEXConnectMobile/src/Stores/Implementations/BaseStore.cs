@@ -151,7 +151,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
         /// <summary>
         /// Pull latest items from remote table
         /// </summary>
-        public virtual async Task<bool> PullLatestAsync(bool IncrementalPull)
+        public virtual async Task<bool> PullLatestAsync(bool IncrementalPull = true)
         {
             string query = null;
 

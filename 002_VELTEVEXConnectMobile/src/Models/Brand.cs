@@ -1,0 +1,6 @@
+namespace VELTEVEX.Connect.Mobile.Models
+{
+    public class Brand : BaseAzureModel
+    {
+    }
+}
