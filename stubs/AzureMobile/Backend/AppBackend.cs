@@ -173,7 +173,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Backend
         #region tables
 
         /// <summary>
-        /// Rows of a table, deleted ones included, oldest change first; with since, only rows changed at or after it.
+        /// Rows of a table, deleted ones included, oldest change first; with since, only rows changed after it (stamps are unique and rising).
         /// A user table gives the caller's rows only. LocalizedResources takes the "language" parameter.
         /// </summary>
         public List<JObject> Query(string table, DateTimeOffset? since, IDictionary<string, string> parameters, string sessionToken)
@@ -185,7 +185,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Backend
                 if (userId != null)
                     rows = rows.Where(r => (string)r[OwnerColumn] == userId);
                 if (since != null)
-                    rows = rows.Where(r => UpdatedAt(r) >= since.Value);
+                    rows = rows.Where(r => UpdatedAt(r) > since.Value);
                 if (table == "LocalizedResources" && parameters != null && parameters.TryGetValue("language", out var locale) && !string.IsNullOrEmpty(locale))
                 {
                     var code = locale.Split('-', '_')[0].ToLowerInvariant();
