@@ -108,6 +108,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Files.Metadata
 
     public class MobileServiceFileMetadata
     {
+        [Newtonsoft.Json.JsonProperty("id")]
         public string Id { get; set; }
         public string FileId { get; set; }
         public string FileName { get; set; }

@@ -66,6 +66,24 @@ namespace VELTEVEX.Tests
         }
 
         [Fact]
+        public async Task PhotoAttachedOnOnePhoneShowsOnTheOther()
+        {
+            var phone1 = await Phone.StartAsync(_root, "phone1", "alice");
+            var mine = await phone1.AddEquipmentAsync("Front lawn", hoursRecorded: 5);
+            var picture = Path.Combine(phone1.DataFolder, "camera.jpg");
+            File.WriteAllBytes(picture, new byte[] { 1, 2, 3, 4 });
+            await phone1.MyEquipment.AddFileAsync(mine, picture);
+            Assert.True(await phone1.MyEquipment.SyncAsync(true));
+
+            var phone2 = await Phone.StartAsync(_root, "phone2", "alice");
+            await phone2.MyEquipment.GetItemsAsync(true);
+            var shown = (await phone2.MyEquipment.GetItemsAsync()).Single();
+
+            Assert.StartsWith(phone2.DataFolder, shown.ImagePath);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(shown.ImagePath));
+        }
+
+        [Fact]
         public async Task NextPullFetchesOnlyRowsChangedSinceTheLastPull()
         {
             var phone1 = await Phone.StartAsync(_root, "phone1", "alice");
