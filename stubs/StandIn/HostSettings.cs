@@ -20,6 +20,19 @@ namespace StandIn
         /// <summary>VELTEVEX_OFFLINE=1: the phone has no network.</summary>
         public static bool Offline { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_OFFLINE") == "1";
 
+        /// <summary>VELTEVEX_BLE_DEVICES: a JSON file of the machines in Bluetooth range (an empty file: none);
+        /// unset, the list shipped in stubs/Plugin.BLE.</summary>
+        public static string BleDevicesFile { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_BLE_DEVICES");
+
+        /// <summary>VELTEVEX_BLUETOOTH_OFF=1: the phone's Bluetooth is switched off.</summary>
+        public static bool BluetoothOff { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_BLUETOOTH_OFF") == "1";
+
+        /// <summary>VELTEVEX_USER: the user name that the sign-in stand-in signs in with by itself; unset, the user types one.</summary>
+        public static string SignInUser { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_USER");
+
+        /// <summary>VELTEVEX_SCAN: the code that the camera's barcode scan reads; unset, the scan is cancelled.</summary>
+        public static string ScanResult { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_SCAN");
+
         public static string EnsureFolder(string folder)
         {
             Directory.CreateDirectory(folder);
