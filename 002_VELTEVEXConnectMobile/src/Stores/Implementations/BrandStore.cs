@@ -4,6 +4,7 @@ using Microsoft.WindowsAzure.MobileServices.Sync;
 using VELTEVEX.Connect.Mobile.Extensions;
 using VELTEVEX.Connect.Mobile.Models;
 using VELTEVEX.Connect.Mobile.Service;
+using VELTEVEX.Connect.Mobile.Services.Interfaces;
 using VELTEVEX.Connect.Mobile.Stores.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

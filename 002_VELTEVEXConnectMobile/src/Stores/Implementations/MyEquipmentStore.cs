@@ -9,6 +9,7 @@ using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Files;
 using VELTEVEX.Connect.Mobile.Stores.Files;
 using IUploadFileHandler = VELTEVEX.Connect.Mobile.Stores.Interfaces.IUploadFileHandler;
+using VELTEVEX.Connect.Mobile.Models.Queries;
 using System.Collections.ObjectModel;
 using XLabs.Platform.Services;
 using System.IO;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.WindowsAzure.MobileServices.Sync;
 using VELTEVEX.Connect.Mobile.Models;
+using VELTEVEX.Connect.Mobile.Models.KeyValue;
 using VELTEVEX.Connect.Mobile.Service;
 using VELTEVEX.Connect.Mobile.Stores.Interfaces;
 using Microsoft.WindowsAzure.MobileServices;
