@@ -9,6 +9,16 @@ using Android.Content;
 
 namespace Android.Util
 {
+    /// <summary>The system log: written to standard error, as logcat would show it.</summary>
+    public static class Log
+    {
+        static int Write(string level, string tag, string msg) { Console.Error.WriteLine(level + "/" + tag + ": " + msg); return 0; }
+        public static int Debug(string tag, string msg) => Write("D", tag, msg);
+        public static int Info(string tag, string msg) => Write("I", tag, msg);
+        public static int Warn(string tag, string msg) => Write("W", tag, msg);
+        public static int Error(string tag, string msg) => Write("E", tag, msg);
+    }
+
     public enum DisplayMetricsDensity { Low = 120, Medium = 160, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640 }
     public class DisplayMetrics
     {
