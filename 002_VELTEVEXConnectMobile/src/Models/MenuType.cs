@@ -16,6 +16,19 @@ namespace VELTEVEX.Connect.Mobile.Models {
         CustomerService,
         Accessories,
         UserFeedback,
-        Test
+        Test,
+        // The names the menus and view models pass, appended with the value of the member they
+        // stand for, so the values above do not move.
+        Locate = ServiceCenters,
+        FAQ = Faqs,
+        Email = CustomerService,
+        ManageEquipment = MyEquipment,
+        MyEquipmentNav = MyEquipment,
+        Profile = UserProfile,
+        Operator_Manual = OperatorManual,
+        ManualPDF = OperatorManual,
+        Home = Dashboard,
+        CubHome = Dashboard,
+        Equipment = Dashboard
 }
 }

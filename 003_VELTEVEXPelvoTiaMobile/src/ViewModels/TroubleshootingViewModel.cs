@@ -101,7 +101,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
         async Task ScanAgainYes_OnClicked()
         {
             // Popping returns to the previous scan page, which is how a rescan starts again.
-            await _navigation.CurrentNavigation.PopAsync();
+            await NavigationService.CurrentNavigation.PopAsync();
         }
 
         /// <summary>
@@ -114,13 +114,13 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
             // returns to the root; a new connection instead continues to manual entry.
             if (_isUpdate)
             {
-                await _navigation.CurrentNavigation.PopToRootAsync();
+                await NavigationService.CurrentNavigation.PopToRootAsync();
             }
             else
             {
                 // Equipment is passed as set on this view model; it may still be null if the
                 // caller never assigned it.
-                await _navigation.CurrentNavigation.PushAsync(new ManualConnectionPage(Equipment));
+                await NavigationService.CurrentNavigation.PushAsync(new ManualConnectionPage(Equipment));
             }
         }
 

@@ -1,4 +1,3 @@
-using VELTEVEX.Connect.Mobile.Shared;
 
 using Xamarin.Forms;
 

@@ -538,7 +538,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
             }
             else
             {
-                await PageViewModelNavigation.CurrentNavigation.PushAsync(new ShoppingCartPage());
+                await NavigationService.CurrentNavigation.PushAsync(new ShoppingCartPage());
             }
         }
 

@@ -68,11 +68,11 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
                 await ImportLegacyMaintenanceRecords(PassThroughEquipment);
             }
 
-            MainApp.RefreshNav();
+            NavigationService.RefreshNav();
             HideLoadingDialog();
             DisplayToast(ToastNotificationType.Success, Globalization.Translate("Common_Success"), Globalization.Translate("BleConn_Created"));
-            MainApp.NavigateMenu(MenuType.Home);
-            await MainApp.CurrentNavigation.PopToRootAsync();
+            NavigationService.NavigateMenu(MenuType.Home);
+            await NavigationService.CurrentNavigation.PopToRootAsync();
         }
 
         private async Task ImportLegacyMaintenanceRecords(VELTEVEX.Connect.Mobile.Models.MyEquipment myEquipment)

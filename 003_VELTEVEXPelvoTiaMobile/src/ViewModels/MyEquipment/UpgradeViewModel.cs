@@ -102,7 +102,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
                 CanUpgrade = false;
                 UpgradeIntro = Globalization.Translate("Upgrade_FailText");
                 await DisplayAlert(Globalization.Translate("Upgrade_Failed_DialogHeader"), Globalization.Translate("Upgrade_Failed_DialogText"), Globalization.Translate("Button_Home"));
-                await wa.CurrentNavigation.PopToRootAsync();
+                await NavigationService.CurrentNavigation.PopToRootAsync();
             }
             else
             {
@@ -132,11 +132,11 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             // by hand.
             if (showModal)
             {
-                await wa.CurrentNavigation.PushAsync(new BleScanPage(legacyItem, false));
+                await NavigationService.CurrentNavigation.PushAsync(new BleScanPage(legacyItem, false));
             }
             else
             {
-                await wa.CurrentNavigation.PushAsync(new ManualConnectionPage(legacyItem));
+                await NavigationService.CurrentNavigation.PushAsync(new ManualConnectionPage(legacyItem));
             }
         }
 
@@ -155,11 +155,11 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 
             if (showModal)
             {
-                await wa.CurrentNavigation.PushAsync(new BleScanPage(legacyItem, false));
+                await NavigationService.CurrentNavigation.PushAsync(new BleScanPage(legacyItem, false));
             }
             else
             {
-                await wa.CurrentNavigation.PushAsync(new ManualConnectionPage(legacyItem));
+                await NavigationService.CurrentNavigation.PushAsync(new ManualConnectionPage(legacyItem));
             }
         }
     }

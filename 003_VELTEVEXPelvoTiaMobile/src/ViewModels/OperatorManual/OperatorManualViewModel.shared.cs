@@ -129,7 +129,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
                         Globalization.Translate("OperatorManual_InternetConnection_Text"),
                         Service.Globalization.Translate("Common_Okay"));
 
-                    MenuNavigator.NavigateMenu(MenuType.Equipment);
+                    NavigationService.NavigateMenu(MenuType.Equipment);
                 }
                 else
                     HideLoadingDialogAfterSpecifiedTime(LOADING_DIALOG_DELAY);
@@ -138,7 +138,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
 
         private void DeclineTerms()
         {
-            MenuNavigator.NavigateMenu(MenuType.Equipment);
+            NavigationService.NavigateMenu(MenuType.Equipment);
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
                 Settings.AcceptedOperatorManualTerms = ActiveEquipmentID;
 
             HideLoadingDialog();
-            MenuNavigator.NavigateMenu(MenuType.ManualPDF);
+            NavigationService.NavigateMenu(MenuType.ManualPDF);
         }
     }
 }

@@ -127,7 +127,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ProductRegistration
             else
             {
                 await DisplayAlert(Globalization.Translate("Common_InternetConection_Error"), Globalization.Translate("ProductRegistration_NoInternetConnection_Error"), Globalization.Translate("Common_Okay"));
-                MenuNavigator.NavigateMenu(MenuType.Equipment);
+                NavigationService.NavigateMenu(MenuType.Equipment);
             }
         }
 

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 
 
-using VELTEVEX.PelvoTia.Mobile.ViewModels.EquipmentList;
 using VELTEVEX.PelvoTia.Mobile.Views;
 using VELTEVEX.PelvoTia.Mobile.Utility;
 using VELTEVEX.PelvoTia.Mobile.Service;
@@ -222,7 +221,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                     // must finish before the nav refresh and alert start that follow.
                     var isCubCart = await _activeEquipmentHelper.Set(false);
 
-                    MainNavigation.RefreshNav();
+                    NavigationService.RefreshNav();
 
                     // Maintenance alerts start only after the active equipment is set and the
                     // navigation is refreshed, and before any page is opened.
@@ -231,11 +230,11 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                     // Navigate to the MyEquipment page
                     if (_upgradeService.CheckUpgradeStatus())
                     {
-                        await MainNavigation.CurrentNavigation.PushAsync(new UpgradePage());
+                        await NavigationService.CurrentNavigation.PushAsync(new UpgradePage());
                     }
                     else
                     {
-                        MainNavigation.NavigateMenu(isCubCart ? MenuType.CubHome : MenuType.MyEquipmentNav);
+                        NavigationService.NavigateMenu(isCubCart ? MenuType.CubHome : MenuType.MyEquipmentNav);
                     }
                 }
                 catch (Exception e)

@@ -5,7 +5,6 @@ using XLabs.Forms.Controls;
 using XLabs.Ioc;
 using VELTEVEX.Connect.Mobile.Helpers;
 using VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome;
-using VELTEVEX.Connect.Mobile.ViewModels;
 using VELTEVEX.PelvoTia.Mobile.Views.TOU;
 using VELTEVEX.PelvoTia.Mobile.Service;
 using FFImageLoading.Forms;

@@ -1,0 +1,73 @@
+// Types that the start path names (menu targets, message senders, pages it pushes) whose own
+// files do not build yet. Each stands here, empty, only so the start path builds; the issue
+// named beside it includes the real files in the csproj and deletes the line here.
+using System.Collections.ObjectModel;
+using VELTEVEX.Connect.Mobile.Models;
+using Xamarin.Forms;
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
+{
+    public class MyEquipmentPage : BasePage { }                                    // D
+    public class EquipmentDashboardPage : BasePage { }                             // F
+    public class UpgradePage : BasePage { }                                        // M
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
+{
+    public class MaintenanceRecordsPage : BasePage { }                             // H
+    public class MaintenanceDetailsPage : BasePage                                 // H
+    {
+        public MaintenanceDetailsPage(ObservableCollection<MyMaintenanceRecords> allMaintenanceRecords, MyMaintenanceRecords currentMaintenanceRecord, double activeHourCount) { }
+    }
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.ServiceCenters
+{
+    public class ServiceCenterFormPage : BasePage { }                              // J
+    public class ServiceCenterPage : BasePage { }                                  // J
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.OperatorManual
+{
+    public class OperatorManualPage : BasePage { }                                 // K
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.ProductRegistration
+{
+    public class ProductRegistrationPage : BasePage { }                            // K
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.User
+{
+    public class UserProfilePage : BasePage { }                                    // K
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.FAQ
+{
+    public class FAQPage : BasePage { }                                            // L
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Views.TOU
+{
+    public class TermsAndPrivacyPage : BasePage { }                                // L
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.Controls
+{
+    public class DiyVideoWebView : WebView { }                                     // I
+    public class PartsShoppingCartWebView : WebView { }                            // I
+    public class ProductRegistrationWebView : WebView { }                          // K
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
+{
+    public class ManualHourEntryViewModel : BaseViewModel { }                      // D
+    public class ManualConnectionViewModel : BaseViewModel { }                     // D
+    public class BleConnectionViewModel : BaseViewModel { }                        // E
+    public class EquipmentProfileViewModel : BaseViewModel { }                     // G
+}
+
+namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
+{
+    public class MaintenanceDetailsViewModel : BaseViewModel { }                   // H
+}
