@@ -2,6 +2,7 @@
 // the activity lifecycle, the application context and dialogs, as the app's Android part calls them.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -27,10 +28,13 @@ namespace Android.OS
         public event Action<Exception> UnhandledException;
 
         public static void Prepare() => MainLooper = new Looper();
+        long _executed;
+        /// <summary>Number of posted items run so far.</summary>
+        public long Executed => Interlocked.Read(ref _executed);
 
         public void Post(Action action)
         {
-            lock (_queue) { _queue.Enqueue(action); System.Threading.Monitor.PulseAll(_queue); }
+            lock (_queue) { _queue.Enqueue(action); Monitor.PulseAll(_queue); }
         }
 
         /// <summary>Number of posted items not yet run.</summary>
@@ -49,11 +53,11 @@ namespace Android.OS
                     Action next = null;
                     lock (_queue)
                     {
-                        if (_queue.Count == 0) System.Threading.Monitor.Wait(_queue, waitMs);
+                        if (_queue.Count == 0) Monitor.Wait(_queue, waitMs);
                         if (_queue.Count > 0) next = _queue.Dequeue();
                     }
                     if (next == null) continue;
-                    try { next(); }
+                    try { next(); Interlocked.Increment(ref _executed); }
                     catch (Exception ex) { if (UnhandledException == null) throw; UnhandledException(ex); }
                 }
             }
