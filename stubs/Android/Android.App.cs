@@ -92,13 +92,21 @@ namespace Android.Content
         public virtual string FilesDir => Android.App.Application.Context?.FilesDir;
 
         public virtual void StartActivity(Intent intent) => Android.App.Application.Context?.StartActivity(intent);
+
+        public const string PrintService = "print";
+        public virtual object GetSystemService(string name) => name == PrintService ? new Android.Print.PrintManager(this) : null;
     }
 
     public class Intent
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public Intent(string action, Android.Net.Uri uri = null) { Action = action; Data = uri; }
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public string Type { get; private set; }
+        public Intent SetType(string type) { Type = type; return this; }
+        public Intent(string action) : this(action, null) { }
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public string Action { get; }
         public Android.Net.Uri Data { get; }
         public Dictionary<string, string> Extras { get; } = new Dictionary<string, string>();

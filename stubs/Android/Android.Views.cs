@@ -9,10 +9,21 @@ using Android.Content;
 
 namespace Android.Util
 {
-    /// <summary>The system log: written to standard error, as logcat would show it.</summary>
+    /// <summary>The system log: written to logcat.txt in the app's data folder (standard error before the app has one).</summary>
     public static class Log
     {
-        static int Write(string level, string tag, string msg) { Console.Error.WriteLine(level + "/" + tag + ": " + msg); return 0; }
+        static readonly object Gate = new object();
+        static int Write(string level, string tag, string msg)
+        {
+            var folder = Android.App.Application.Context?.FilesDir;
+            var line = DateTime.Now.ToString("HH:mm:ss.fff ") + level + "/" + tag + ": " + msg + Environment.NewLine;
+            lock (Gate)
+            {
+                if (folder == null) Console.Error.Write(line);
+                else System.IO.File.AppendAllText(System.IO.Path.Combine(folder, "logcat.txt"), line);
+            }
+            return 0;
+        }
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
         public static int Info(string tag, string msg) => Write("I", tag, msg);
         public static int Warn(string tag, string msg) => Write("W", tag, msg);
@@ -346,5 +357,43 @@ namespace Android.Webkit
         }
 
         void Finish() => Android.OS.Looper.MainLooper.Post(() => WebViewClient?.OnPageFinished(this, Url));
+
+        public Android.Print.PrintDocumentAdapter CreatePrintDocumentAdapter(string documentName)
+            => new Android.Print.PrintDocumentAdapter(documentName, Data ?? Url);
+    }
+
+    /// <summary>The web views' cookie jar.</summary>
+    public class CookieManager
+    {
+        readonly Dictionary<string, string> _cookies = new Dictionary<string, string>();
+        public static CookieManager Instance { get; } = new CookieManager();
+        public void SetCookie(string url, string value) { lock (_cookies) _cookies[url] = value; }
+        public string GetCookie(string url) { lock (_cookies) return _cookies.TryGetValue(url, out var value) ? value : null; }
+        public bool HasCookies() { lock (_cookies) return _cookies.Count > 0; }
+        public void RemoveAllCookies(IValueCallback callback) { lock (_cookies) _cookies.Clear(); callback?.OnReceiveValue(true); }
+        public void Flush() { }
+    }
+
+    public interface IValueCallback { void OnReceiveValue(object value); }
+}
+
+namespace Android.Print
+{
+    public class PrintDocumentAdapter
+    {
+        public PrintDocumentAdapter(string documentName, string content) { DocumentName = documentName; Content = content; }
+        public string DocumentName { get; }
+        public string Content { get; }
+    }
+
+    public class PrintAttributes { }
+
+    /// <summary>Printing hands the document to the system's print screen (an activity, which the host shows).</summary>
+    public class PrintManager
+    {
+        readonly Context _context;
+        public PrintManager(Context context) { _context = context; }
+        public void Print(string printJobName, PrintDocumentAdapter documentAdapter, PrintAttributes attributes)
+            => _context.StartActivity(new Intent("android.print.PRINT").PutExtra("job", printJobName).PutExtra("document", documentAdapter.DocumentName));
     }
 }
