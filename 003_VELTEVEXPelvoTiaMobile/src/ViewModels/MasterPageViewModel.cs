@@ -394,7 +394,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
             });
         }
 
-        async Task UpdateEquipment(MyEquipment equipment)
+        async Task UpdateEquipment(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment)
         {
             await _myEquipmentStore.UpdateAsync(equipment);
         }
