@@ -21,7 +21,7 @@ namespace AndroidHost
     /// One run of the app on the stand-in phone: Start creates the activity on its own main thread and runs
     /// OnCreate and OnStart; Screen reads the page showing as text; Do runs a command as the user would.
     /// </summary>
-    public sealed class Phone : IDisposable
+    public sealed partial class Phone : IDisposable
     {
         readonly Thread _mainThread;
         volatile bool _stopping;

@@ -10,6 +10,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Models
         /// </summary>
         Facebook,
         Twitter,
-        YouTube
+        YouTube,
+        Youtube = YouTube
     }
 }
