@@ -352,9 +352,12 @@ namespace AndroidHost
             var items = Items();
             if (int.TryParse(what, out var n))
                 return n >= 1 && n <= items.Count ? items[n - 1] : throw new ArgumentException("no item " + n);
-            bool Shows(Item i, string s) => i.Text.Substring(i.Text.IndexOf(':') + 1).Trim().Trim('"').Equals(s, StringComparison.OrdinalIgnoreCase);
-            return items.FirstOrDefault(i => Shows(i, what))
-                   ?? items.FirstOrDefault(i => i.Text.Contains(what, StringComparison.OrdinalIgnoreCase))
+            bool Shows(Item i) => i.Text.Substring(i.Text.IndexOf(':') + 1).Trim().Trim('"').Equals(what, StringComparison.OrdinalIgnoreCase);
+            bool Contains(Item i) => i.Text.Contains(what, StringComparison.OrdinalIgnoreCase);
+            bool Plain(Item i) => i.Text.StartsWith("label:");
+            // What can be used goes before plain text that shows the same words.
+            return items.FirstOrDefault(i => Shows(i) && !Plain(i)) ?? items.FirstOrDefault(Shows)
+                   ?? items.FirstOrDefault(i => Contains(i) && !Plain(i)) ?? items.FirstOrDefault(Contains)
                    ?? throw new ArgumentException("nothing shows " + what);
         }
 
