@@ -1,5 +1,6 @@
 using Autofac;
 using Microsoft.WindowsAzure.MobileServices;
+using Microsoft.WindowsAzure.MobileServices.Files.Sync;
 using Microsoft.WindowsAzure.MobileServices.Sync;
 using VELTEVEX.Connect.Mobile.Models;
 using VELTEVEX.Connect.Mobile.Security;
