@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Linq;
+using AndroidHost;
+using VELTEVEX.Connect.Mobile.Models;
+using VELTEVEX.PelvoTia.Mobile.ViewModels;
+using VELTEVEX.PelvoTia.Mobile.Views;
+using VELTEVEX.PelvoTia.Mobile.Views.Welcome;
+using Xamarin.Forms;
+using Xunit;
+
+namespace VELTEVEX.Tests
+{
+    public class IssueB_StartTests
+    {
+        static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "veltevex-b-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        [Fact]
+        public void SignedOutStartShowsTheWelcomeCarouselAndTheGuestMenu()
+        {
+            using (var phone = Phone.StartApp(NewFolder(), NewFolder()))
+            {
+                Assert.IsType<WelcomePage>(phone.CurrentPage);
+                Assert.Contains("Welcome", phone.Screen());
+
+                var menu = phone.Run(() => (MasterPage)((MasterDetailPage)Application.Current.MainPage).Master);
+                var items = phone.Run(() => ((MasterPageViewModel)menu.BindingContext).NavItems.Select(i => i.MenuType).ToList());
+                Assert.Equal(new[] { MenuType.Locate, MenuType.ProductRegistration, MenuType.FAQ, MenuType.Email, MenuType.Login }, items);
+                Assert.Contains("Log In", phone.Do("menu"));
+                Assert.Empty(phone.Errors);
+            }
+        }
+    }
+}
