@@ -2,6 +2,7 @@
 // the activity lifecycle, the application context and dialogs, as the app's Android part calls them.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -27,10 +28,13 @@ namespace Android.OS
         public event Action<Exception> UnhandledException;
 
         public static void Prepare() => MainLooper = new Looper();
+        long _executed;
+        /// <summary>Number of posted items run so far.</summary>
+        public long Executed => Interlocked.Read(ref _executed);
 
         public void Post(Action action)
         {
-            lock (_queue) { _queue.Enqueue(action); System.Threading.Monitor.PulseAll(_queue); }
+            lock (_queue) { _queue.Enqueue(action); Monitor.PulseAll(_queue); }
         }
 
         /// <summary>Number of posted items not yet run.</summary>
@@ -49,11 +53,11 @@ namespace Android.OS
                     Action next = null;
                     lock (_queue)
                     {
-                        if (_queue.Count == 0) System.Threading.Monitor.Wait(_queue, waitMs);
+                        if (_queue.Count == 0) Monitor.Wait(_queue, waitMs);
                         if (_queue.Count > 0) next = _queue.Dequeue();
                     }
                     if (next == null) continue;
-                    try { next(); }
+                    try { next(); Interlocked.Increment(ref _executed); }
                     catch (Exception ex) { if (UnhandledException == null) throw; UnhandledException(ex); }
                 }
             }
@@ -88,13 +92,21 @@ namespace Android.Content
         public virtual string FilesDir => Android.App.Application.Context?.FilesDir;
 
         public virtual void StartActivity(Intent intent) => Android.App.Application.Context?.StartActivity(intent);
+
+        public const string PrintService = "print";
+        public virtual object GetSystemService(string name) => name == PrintService ? new Android.Print.PrintManager(this) : null;
     }
 
     public class Intent
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public Intent(string action, Android.Net.Uri uri = null) { Action = action; Data = uri; }
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public string Type { get; private set; }
+        public Intent SetType(string type) { Type = type; return this; }
+        public Intent(string action) : this(action, null) { }
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public string Action { get; }
         public Android.Net.Uri Data { get; }
         public Dictionary<string, string> Extras { get; } = new Dictionary<string, string>();

@@ -34,6 +34,7 @@ namespace Xamarin.Forms
             Device.Info = new Platform.Android.AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.ResourcesProvider>();
+            Registrar.Registered.Register(typeof(ScrollView), typeof(Platform.Android.ScrollViewRenderer));
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
@@ -259,6 +260,27 @@ namespace Xamarin.Forms.Platform.Android
 
     public class NavigationRenderer : VisualElementRenderer<NavigationPage> { }
 
+    /// <summary>Scrolls where the element asks, at once.</summary>
+    public class ScrollViewRenderer : VisualElementRenderer<ScrollView>
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<ScrollView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement != null) e.OldElement.ScrollToRequested -= OnScrollToRequested;
+            if (e.NewElement != null) e.NewElement.ScrollToRequested += OnScrollToRequested;
+        }
+
+        void OnScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            var controller = (IScrollViewController)Element;
+            var position = e.Mode == ScrollToMode.Element
+                ? controller.GetScrollPositionForElement((VisualElement)e.Element, e.Position)
+                : new Point(e.ScrollX, e.ScrollY);
+            controller.SetScrolledPosition(position.X, position.Y);
+            controller.SendScrollFinished();
+        }
+    }
+
     public static class Platform
     {
         public static readonly BindableProperty RendererProperty =
@@ -358,9 +380,13 @@ namespace Xamarin.Forms.Platform.Android
             {
                 page.IsPlatformEnabled = true;
                 if (!_shown.Contains(page)) { _shown.Add(page); page.SendAppearing(); }
-                foreach (var element in VisibleElements(page, false))
-                    if (element is VisualElement visual && Platform.GetRenderer(visual) == null)
-                        Platform.CreateRendererWithContext(visual, this);
+                foreach (var element in VisibleElements(page, false).ToList())
+                {
+                    if (!(element is VisualElement visual)) continue;
+                    visual.IsPlatformEnabled = true;
+                    if (Platform.GetRenderer(visual) == null) Platform.CreateRendererWithContext(visual, this);
+                }
+                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             }
         }
 
