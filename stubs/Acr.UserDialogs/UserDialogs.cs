@@ -58,7 +58,7 @@ namespace Acr.UserDialogs
             _activity.RunOnUiThread(() =>
             {
                 if (_loading != null) { _loading.Text = title ?? "Loading..."; return; }
-                _loading = new TextView(_activity) { Text = title ?? "Loading..." };
+                _loading = new TextView(_activity) { Text = title ?? "Loading...", Tag = "loading" };
                 _activity.AddContentView(_loading, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
             });
         }

@@ -166,6 +166,7 @@ namespace Android.Views
         public Context Context { get; }
         public Android.Content.Res.Resources Resources => Context?.Resources ?? Android.App.Application.Context?.Resources;
         public int Id { get; set; }
+        public object Tag { get; set; }
         public ViewGroup Parent { get; internal set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public Android.Graphics.Drawables.Drawable Background { get; set; }

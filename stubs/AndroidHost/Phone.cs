@@ -143,7 +143,7 @@ namespace AndroidHost
                 foreach (var item in Items())
                     text.AppendLine((++number).ToString().PadLeft(3) + ". " + item.Text);
                 foreach (var view in Activity.ContentViews)
-                    text.AppendLine("toast: " + Describe(view));
+                    text.AppendLine((view.Tag ?? "view") + ": " + Describe(view));
                 foreach (var dialog in Activity.Dialogs)
                     text.AppendLine("alert: " + string.Join(" - ", new[] { dialog.Title, dialog.Message }.Where(s => !string.IsNullOrEmpty(s)))
                                     + "  " + string.Join(" ", dialog.Buttons.Select(b => "[" + b + "]")));

@@ -42,6 +42,7 @@ namespace Plugin.Toasts
                 var view = _customRenderer != null
                     ? _customRenderer.Render(activity, type, title, description, context)
                     : new TextView(activity) { Text = title + ": " + description };
+                view.Tag = "toast";
                 activity.AddContentView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
                 view.Touch += (s, e) =>
                 {
