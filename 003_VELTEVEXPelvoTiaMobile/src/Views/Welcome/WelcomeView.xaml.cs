@@ -129,7 +129,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.Welcome
             titleLabel.SetBinding(Label.TextProperty, "Title");
             termLabel.SetBinding(Label.FormattedTextProperty, "Text");
             loginControls.SetBinding(IsVisibleProperty, "IsLoginVisible");
-            SetBinding (BackgroundColorProperty, "Background");
+            this.SetBinding (BackgroundColorProperty, "Background");
 
             var stackLayout = new StackLayout
 			{
