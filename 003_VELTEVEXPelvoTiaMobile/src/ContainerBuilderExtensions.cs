@@ -1,7 +1,6 @@
 using Autofac;
 using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Sync;
-using Microsoft.WindowsAzure.MobileServices.Files.Sync;
 using VELTEVEX.Connect.Mobile.Models;
 using VELTEVEX.Connect.Mobile.Security;
 using VELTEVEX.Connect.Mobile.Service;

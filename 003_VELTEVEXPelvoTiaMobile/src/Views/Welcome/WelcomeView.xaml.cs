@@ -129,7 +129,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.Welcome
             titleLabel.SetBinding(Label.TextProperty, "Title");
             termLabel.SetBinding(Label.FormattedTextProperty, "Text");
             loginControls.SetBinding(IsVisibleProperty, "IsLoginVisible");
-            this.SetBinding (BackgroundColorProperty, "Background");
+            SetBinding (BackgroundColorProperty, "Background");
 
             var stackLayout = new StackLayout
 			{
