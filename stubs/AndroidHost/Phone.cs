@@ -70,11 +70,8 @@ namespace AndroidHost
         {
             Looper.Prepare();
             const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                assembly.GetType("XLabs.Ioc.Resolver")?.GetMethod("ResetResolver", statics)?.Invoke(null, null);
-                assembly.GetType("VELTEVEX.Connect.Mobile.Stores.Implementations.AzureClient")?.GetField("_client", statics)?.SetValue(null, null);
-            }
+            XLabs.Ioc.Resolver.ResetResolver();
+            typeof(VELTEVEX.Connect.Mobile.Stores.Implementations.AzureClient).GetField("_client", statics).SetValue(null, null);
             typeof(MessagingCenter).GetMethod("ClearSubscribers", statics).Invoke(null, null);
             Xamarin.Forms.Application.Current = null;
         }
