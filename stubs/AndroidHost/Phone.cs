@@ -70,11 +70,8 @@ namespace AndroidHost
         {
             Looper.Prepare();
             const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                assembly.GetType("XLabs.Ioc.Resolver")?.GetMethod("ResetResolver", statics)?.Invoke(null, null);
-                assembly.GetType("VELTEVEX.Connect.Mobile.Stores.Implementations.AzureClient")?.GetField("_client", statics)?.SetValue(null, null);
-            }
+            XLabs.Ioc.Resolver.ResetResolver();
+            typeof(VELTEVEX.Connect.Mobile.Stores.Implementations.AzureClient).GetField("_client", statics).SetValue(null, null);
             typeof(MessagingCenter).GetMethod("ClearSubscribers", statics).Invoke(null, null);
             Xamarin.Forms.Application.Current = null;
         }
@@ -143,7 +140,7 @@ namespace AndroidHost
                 foreach (var item in Items())
                     text.AppendLine((++number).ToString().PadLeft(3) + ". " + item.Text);
                 foreach (var view in Activity.ContentViews)
-                    text.AppendLine("toast: " + Describe(view));
+                    text.AppendLine((view.Tag ?? "view") + ": " + Describe(view));
                 foreach (var dialog in Activity.Dialogs)
                     text.AppendLine("alert: " + string.Join(" - ", new[] { dialog.Title, dialog.Message }.Where(s => !string.IsNullOrEmpty(s)))
                                     + "  " + string.Join(" ", dialog.Buttons.Select(b => "[" + b + "]")));
