@@ -1,0 +1,4 @@
+// Namespaces that the code imports; nothing of theirs is called, so they are declared empty.
+namespace VELTEVEX.PelvoTia.Mobile.ViewModels.EquipmentList { }
+namespace VELTEVEX.Connect.Mobile.Shared { }
+namespace VELTEVEX.Connect.Mobile.ViewModels { }
