@@ -101,10 +101,20 @@ namespace Xamarin.Forms.Platform.Android
         public void OpenUriAction(Uri uri)
             => global::Android.App.Application.Context.StartActivity(new global::Android.Content.Intent(global::Android.Content.Intent.ActionView, global::Android.Net.Uri.Parse(uri.OriginalString)));
 
+        static readonly HashSet<Timer> Timers = new HashSet<Timer>();
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ => ALooper.MainLooper.Post(() => { if (!callback()) timer.Dispose(); }), null, interval, interval);
+            timer = new Timer(_ => ALooper.MainLooper.Post(() =>
+            {
+                if (callback()) return;
+                timer.Dispose();
+                lock (Timers) Timers.Remove(timer);
+            }), null, Timeout.Infinite, Timeout.Infinite);
+            // Kept until it stops, so that it is not collected while it runs.
+            lock (Timers) Timers.Add(timer);
+            timer.Change(interval, interval);
         }
 
         public void QuitApplication() => (Forms.Context as AActivity)?.Finish();

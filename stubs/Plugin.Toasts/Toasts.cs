@@ -50,13 +50,13 @@ namespace Plugin.Toasts
                     activity.RemoveContentView(view);
                     result.TrySetResult(true);
                 };
-                Timer timer = null;
-                timer = new Timer(_ => activity.RunOnUiThread(() =>
+                // The task holds the timer until the toast times out.
+                var timer = new Timer(_ => activity.RunOnUiThread(() =>
                 {
-                    timer.Dispose();
                     activity.RemoveContentView(view);
                     result.TrySetResult(false);
                 }), null, duration, Timeout.InfiniteTimeSpan);
+                result.Task.ContinueWith(t => timer.Dispose());
             });
             return result.Task;
         }
