@@ -30,5 +30,18 @@ namespace VELTEVEX.Tests
                 Assert.Empty(phone.Errors);
             }
         }
+
+        [Fact]
+        public void TextsComeFromTheDataStoreForTheDeviceLanguageElseFromAppResources()
+        {
+            using (var phone = Phone.StartApp(NewFolder(), NewFolder()))
+            {
+                // The seeded LocalizedResources row wins, a screen text comes from AppResources,
+                // and a key found in neither comes back as itself.
+                Assert.StartsWith("[{", phone.Run(() => VELTEVEX.PelvoTia.Mobile.Service.Globalization.Translate("DIY_OilChange_Steps")));
+                Assert.Equal("FAQs", phone.Run(() => VELTEVEX.PelvoTia.Mobile.Service.Globalization.Translate("Nav_Faqs")));
+                Assert.Equal("No_Such_Key", phone.Run(() => VELTEVEX.PelvoTia.Mobile.Service.Globalization.Translate("No_Such_Key")));
+            }
+        }
     }
 }
