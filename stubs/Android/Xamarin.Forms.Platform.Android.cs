@@ -333,6 +333,8 @@ namespace Xamarin.Forms.Platform.Android
                     builder.SetButton(button, (s, e) => args.SetResult(button));
                 builder.SetOnCancelListener((s, e) => args.SetResult(args.Cancel)).Show();
             });
+            // As on the phone, a modal page gets its renderers while it is pushed.
+            application.ModalPushed += (s, e) => ShowPages();
             ShowPages();
         }
 

@@ -223,6 +223,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                     var isCubCart = await _activeEquipmentHelper.Set(false);
 
                     NavigationService.RefreshNav();
+                    MessagingCenter.Send(this, "Update Flyout Nav With Authentication");
 
                     // Maintenance alerts start only after the active equipment is set and the
                     // navigation is refreshed, and before any page is opened.

@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidHost;
+using VELTEVEX.Connect.Mobile.Models;
+using VELTEVEX.Connect.Mobile.Security;
+using VELTEVEX.Connect.Mobile.Stores.Interfaces;
+using VELTEVEX.PelvoTia.Mobile.ViewModels;
+using VELTEVEX.PelvoTia.Mobile.Views;
+using VELTEVEX.PelvoTia.Mobile.Views.MyEquipment;
+using VELTEVEX.PelvoTia.Mobile.Views.Welcome;
+using Xamarin.Forms;
+using XLabs.Ioc;
+using Xunit;
+
+namespace VELTEVEX.Tests
+{
+    public class IssueC_SignInTests
+    {
+        static readonly MenuType[] SignedInMenu =
+        {
+            MenuType.ManageEquipment, MenuType.Profile, MenuType.Locate, MenuType.ProductRegistration,
+            MenuType.FAQ, MenuType.Email, MenuType.Logout
+        };
+
+        static MenuType[] Menu(Phone phone) => phone.Run(() =>
+            ((MasterPageViewModel)((MasterPage)((MasterDetailPage)Application.Current.MainPage).Master).BindingContext)
+                .NavItems.Select(i => i.MenuType).ToArray());
+
+        static IAuthenticator Authenticator(Phone phone) => phone.Run(() => Resolver.Resolve<IAuthenticator>());
+
+        [Fact]
+        public void GetStartedSignsInToMyEquipmentAndTheSignedInMenu()
+        {
+            using (var phone = SignedInPhone.Start("Alice"))
+            {
+                Assert.IsType<MyEquipmentPage>(phone.CurrentPage);
+                Assert.Equal("sid:alice", Authenticator(phone).UserId);
+                Assert.Equal(SignedInMenu, Menu(phone));
+                Assert.Contains("Logged in as: sid:alice", phone.Do("menu"));
+                Assert.Empty(phone.Errors);
+            }
+        }
+
+        [Fact]
+        public void CancelShowsTheErrorToastAndStaysSignedOutOnTheWelcomePage()
+        {
+            using (var phone = Phone.StartApp(SignedInPhone.NewFolder(), SignedInPhone.NewFolder()))
+            {
+                for (var i = 0; i < 3; i++)
+                    phone.Do("swipe left");
+                phone.Do("tap checkbox_off");
+                phone.Do("tap Get Started");
+                phone.WaitFor("button: Cancel");
+                phone.Do("tap Cancel");
+
+                var screen = phone.WaitFor("AADB2C90091");
+                Assert.IsType<WelcomePage>(phone.CurrentPage);
+                Assert.Contains("button: Get Started", screen);
+                Assert.DoesNotContain("Get Started (disabled)", screen);
+                Assert.False(Authenticator(phone).IsAuthenticated);
+                Assert.Equal(MenuType.Login, Menu(phone).Last());
+            }
+        }
+
+        [Fact]
+        public void RestartRestoresTheCachedSession()
+        {
+            string data = SignedInPhone.NewFolder(), backend = SignedInPhone.NewFolder();
+            using (SignedInPhone.Start("bob", data, backend)) { }
+
+            using (var phone = Phone.StartApp(data, backend))
+            {
+                Assert.IsType<MyEquipmentPage>(phone.CurrentPage);
+                Assert.Equal("sid:bob", Authenticator(phone).UserId);
+                Assert.Equal(SignedInMenu, Menu(phone));
+            }
+        }
+
+        [Fact]
+        public async Task SignOutPurgesTheUsersMachinesAndTheNextUserSeesNone()
+        {
+            using (var phone = SignedInPhone.Start("alice"))
+            {
+                var store = phone.Run(() => Resolver.Resolve<IMyEquipmentStore>());
+                await store.InsertAsync(new MyEquipment { EquipmentId = "eq-pt21", Nickname = "Alice's mower", SerialNumber = "PT21000101", UserProfileId = "sid:alice" });
+
+                phone.Do("menu");
+                var screen = phone.Do("tap Logout");
+                screen = phone.WaitFor("logged out");
+                Assert.IsType<WelcomePage>(phone.CurrentPage);
+                Assert.False(Authenticator(phone).IsAuthenticated);
+                Assert.Equal(MenuType.Login, Menu(phone).Last());
+                Assert.Empty(await store.GetItemsAsync(false));
+
+                SignedInPhone.SignIn(phone, "bob");
+                Assert.Equal("sid:bob", Authenticator(phone).UserId);
+                Assert.Empty(await store.GetItemsAsync(true));
+            }
+        }
+    }
+}

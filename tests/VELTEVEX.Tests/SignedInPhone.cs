@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AndroidHost;
+using VELTEVEX.PelvoTia.Mobile;
+using VELTEVEX.PelvoTia.Mobile.Views.Welcome;
+
+namespace VELTEVEX.Tests
+{
+    /// <summary>
+    /// For the tests of every issue: a phone started on fresh folders with a user signed in through the
+    /// welcome page, as a user does it (last welcome page, terms check box, Get Started, the sign-in form).
+    /// </summary>
+    public static class SignedInPhone
+    {
+        public static string NewFolder() =>
+            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "veltevex-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        /// <summary>Starts the app (null folders: fresh temp folders) and signs the user in; the caller disposes the phone.</summary>
+        public static Phone Start(string user = "alice", string dataFolder = null, string backendFolder = null)
+        {
+            var phone = Phone.StartApp(dataFolder ?? NewFolder(), backendFolder ?? NewFolder());
+            try
+            {
+                SignIn(phone, user);
+            }
+            catch
+            {
+                phone.Dispose();
+                throw;
+            }
+            return phone;
+        }
+
+        /// <summary>Signs the user in on a phone that shows the welcome page; returns when the signed-in page shows.</summary>
+        public static void SignIn(Phone phone, string user)
+        {
+            for (var i = 0; i < 3; i++)
+                phone.Do("swipe left");
+            if (phone.Screen().Contains("checkbox_off"))
+                phone.Do("tap checkbox_off");
+            phone.Do("tap Get Started");
+            var line = phone.WaitFor("entry: (User name)").Split('\n').First(l => l.Contains("entry: (User name)"));
+            phone.Do("type " + line.Trim().Split('.')[0] + " " + user);
+            phone.Do("tap Sign in");
+
+            var end = DateTime.UtcNow.AddSeconds(20);
+            while (phone.CurrentPage is LoginPage || phone.CurrentPage is WelcomePage || phone.Screen().Contains("loading:"))
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException(user + " is not signed in:\n" + phone.Screen());
+                Thread.Sleep(100);
+            }
+        }
+    }
+}
