@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AndroidHost;
@@ -64,39 +65,51 @@ namespace VELTEVEX.Tests
         }
 
         [Fact]
-        public void RestartRestoresTheCachedSession()
+        public async Task RestartRestoresTheCachedSessionAndOpensTheActiveMachinesDashboard()
         {
             string data = SignedInPhone.NewFolder(), backend = SignedInPhone.NewFolder();
-            using (SignedInPhone.Start("bob", data, backend)) { }
+            using (var phone = SignedInPhone.Start("bob", data, backend))
+                await AddMachine(phone, "Bob's mower", "sid:bob");
 
             using (var phone = Phone.StartApp(data, backend))
             {
-                Assert.IsType<MyEquipmentPage>(phone.CurrentPage);
+                Assert.IsType<EquipmentDashboardPage>(phone.CurrentPage);
                 Assert.Equal("sid:bob", Authenticator(phone).UserId);
-                Assert.Equal(SignedInMenu, Menu(phone));
+                Assert.Equal(MenuType.Dashboard, Menu(phone).First());
+                Assert.Equal(MenuType.Logout, Menu(phone).Last());
             }
         }
 
         [Fact]
         public async Task SignOutPurgesTheUsersMachinesAndTheNextUserSeesNone()
         {
-            using (var phone = SignedInPhone.Start("alice"))
+            string backend = SignedInPhone.NewFolder();
+            using (var phone = SignedInPhone.Start("alice", null, backend))
             {
-                var store = phone.Run(() => Resolver.Resolve<IMyEquipmentStore>());
-                await store.InsertAsync(new MyEquipment { EquipmentId = "eq-pt21", Nickname = "Alice's mower", SerialNumber = "PT21000101", UserProfileId = "sid:alice" });
+                var store = await AddMachine(phone, "Alice's mower", "sid:alice");
+                Assert.Contains("Alice's mower", File.ReadAllText(Path.Combine(backend, "MyEquipment.json")));
 
                 phone.Do("menu");
-                var screen = phone.Do("tap Logout");
-                screen = phone.WaitFor("logged out");
+                phone.Do("tap Logout");
+                phone.WaitFor("You have been logged out");
                 Assert.IsType<WelcomePage>(phone.CurrentPage);
                 Assert.False(Authenticator(phone).IsAuthenticated);
                 Assert.Equal(MenuType.Login, Menu(phone).Last());
+                for (var i = 0; i < 50 && (await store.GetItemsAsync(false)).Any(); i++)
+                    await Task.Delay(100);
                 Assert.Empty(await store.GetItemsAsync(false));
 
                 SignedInPhone.SignIn(phone, "bob");
                 Assert.Equal("sid:bob", Authenticator(phone).UserId);
                 Assert.Empty(await store.GetItemsAsync(true));
             }
+        }
+
+        static async Task<IMyEquipmentStore> AddMachine(Phone phone, string nickname, string userId)
+        {
+            var store = phone.Run(() => Resolver.Resolve<IMyEquipmentStore>());
+            await store.InsertAsync(new MyEquipment { EquipmentId = "eq-pt21", Nickname = nickname, SerialNumber = "PT21000101", UserProfileId = userId });
+            return store;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace VELTEVEX.Tests
 {
     /// <summary>
     /// For the tests of every issue: a phone started on fresh folders with a user signed in through the
-    /// welcome page, as a user does it (last welcome page, terms check box, Get Started, the sign-in form).
+    /// welcome page, as a user does it (the menu's Log In, the terms check box, Get Started, the sign-in form).
     /// </summary>
     public static class SignedInPhone
     {
@@ -33,24 +33,27 @@ namespace VELTEVEX.Tests
             return phone;
         }
 
-        /// <summary>Signs the user in on a phone that shows the welcome page; returns when the signed-in page shows.</summary>
+        /// <summary>
+        /// Signs the user in on a phone that is signed out, from the menu's Log In (the last welcome page) as a
+        /// user does; returns when the signed-in page shows.
+        /// </summary>
         public static void SignIn(Phone phone, string user)
         {
-            for (var i = 0; i < 3; i++)
-                phone.Do("swipe left");
-            if (phone.Screen().Contains("checkbox_off"))
-                phone.Do("tap checkbox_off");
-            phone.Do("tap Get Started");
-            var line = phone.WaitFor("entry: (User name)").Split('\n').First(l => l.Contains("entry: (User name)"));
-            phone.Do("type " + line.Trim().Split('.')[0] + " " + user);
-            phone.Do("tap Sign in");
+            phone.Do("menu");
+            phone.Do("tap Log In");
+            phone.Do("tap checkbox_off");
+            var entry = phone.Do("tap Get Started").Split('\n').FirstOrDefault(l => l.Contains("entry: (User name)"))
+                        ?? throw new InvalidOperationException("no sign-in form:\n" + phone.Screen());
+            phone.Do("type " + entry.Trim().Split('.')[0] + " " + user);
+            var screen = phone.Do("tap Sign in");
 
             var end = DateTime.UtcNow.AddSeconds(20);
-            while (phone.CurrentPage is LoginPage || phone.CurrentPage is WelcomePage || phone.Screen().Contains("loading:"))
+            while (phone.CurrentPage is LoginPage || phone.CurrentPage is WelcomePage || screen.Contains("loading:"))
             {
                 if (DateTime.UtcNow > end)
-                    throw new TimeoutException(user + " is not signed in:\n" + phone.Screen());
+                    throw new TimeoutException(user + " is not signed in:\n" + screen);
                 Thread.Sleep(100);
+                screen = phone.Screen();
             }
         }
     }
