@@ -132,6 +132,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Security
             // "Logged Out" message is sent only after both finish, and a failure in either one
             // skips it.
             await Task.WhenAll(new[] { _mobileServiceClient.LogoutAsync(), RemoveCacheTokenAsync() });
+            _cookies.RemoveAllCookies();
             MessagingCenter.Send<IAuthenticator>(this, "Logged Out");
         }
 
