@@ -21,12 +21,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
     }
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.ServiceCenters
-{
-    public class ServiceCenterFormPage : BasePage { }                              // J
-    public class ServiceCenterPage : BasePage { }                                  // J
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Views.OperatorManual
 {
     public class OperatorManualPage : BasePage { }                                 // K

@@ -242,6 +242,7 @@ namespace AndroidHost
             public string Text;
             public ListView List;
             public int Row;
+            public Xamarin.Forms.Maps.Pin Pin;
         }
 
         /// <summary>The items on the screen in order: the page's visible controls, then its toolbar items.</summary>
@@ -271,6 +272,8 @@ namespace AndroidHost
                 }
                 var text = Describe(element);
                 if (text != null) items.Add(new Item { Element = element, Text = text });
+                if (element is Xamarin.Forms.Maps.Map map)
+                    items.AddRange(map.Pins.Select(pin => new Item { Element = map, Pin = pin, Text = "pin: " + pin.Label }));
             }
             items.RemoveAll(i => i.Text == null);
             foreach (var tool in ToolbarItems(page))
@@ -363,6 +366,7 @@ namespace AndroidHost
             var element = item.Element;
             if (element is VisualElement visual && !visual.IsEnabled) return "disabled";
             if (item.List != null) { item.List.NotifyRowTapped(item.Row, (Cell)element); return null; }
+            if (item.Pin != null) { item.Pin.SendMarkerClick(); return null; }
             if (element is ToolbarItem tool) { ((IMenuItemController)tool).Activate(); return null; }
             // A native view that listens to touches gets them, as the finger would give them.
             if (element is VisualElement ve && Platform.GetRenderer(ve) is AViewGroup native && native.ChildCount > 0)

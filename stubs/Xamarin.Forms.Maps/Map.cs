@@ -56,6 +56,21 @@ namespace Xamarin.Forms.Maps
     {
         public Position Position { get; set; }
         public string Label { get; set; }
+
+        public event EventHandler<PinClickedEventArgs> MarkerClicked;
+
+        /// <summary>A tap on the pin's marker, as the phone's map reports it.</summary>
+        public bool SendMarkerClick()
+        {
+            var args = new PinClickedEventArgs();
+            MarkerClicked?.Invoke(this, args);
+            return args.HideInfoWindow;
+        }
+    }
+
+    public class PinClickedEventArgs : EventArgs
+    {
+        public bool HideInfoWindow { get; set; }
     }
 
     public class Map : View
