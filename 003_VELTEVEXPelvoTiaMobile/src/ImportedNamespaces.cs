@@ -4,3 +4,5 @@ namespace VELTEVEX.Connect.Mobile.Shared { }
 namespace VELTEVEX.Connect.Mobile.ViewModels { }
 namespace VELTEVEX.PelvoTia.Mobile.Utilities { }
 namespace VELTEVEX.PelvoTia.Core.Utilities { }
+namespace VELTEVEX.PelvoTia.Mobile.Resources { }
+namespace VELTEVEX.PelvoTia.Mobile.Helpers { }

@@ -36,16 +36,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.User
     public class UserProfilePage : BasePage { }                                    // K
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.FAQ
-{
-    public class FAQPage : BasePage { }                                            // L
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.TOU
-{
-    public class TermsAndPrivacyPage : BasePage { }                                // L
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Controls
 {
     public class DiyVideoWebView : WebView { }                                     // I

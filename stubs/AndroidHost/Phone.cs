@@ -392,6 +392,14 @@ namespace AndroidHost
                 foreach (var t in taps) t.SendTapped(v);
                 return null;
             }
+            // A view that takes no touches lets them through to a tappable view under it (drawn before it).
+            if (element is View over && over.Parent is Layout<View> layout)
+                foreach (var under in layout.Children.TakeWhile(c => c != over).Reverse())
+                    if (under.Bounds.Contains(over.Bounds.Center) && under.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                    {
+                        tap.SendTapped(under);
+                        return null;
+                    }
             return "nothing happens";
         }
 
