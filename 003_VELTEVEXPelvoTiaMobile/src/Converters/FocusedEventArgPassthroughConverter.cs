@@ -9,7 +9,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value as FocusEventArgs;
+            return value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
