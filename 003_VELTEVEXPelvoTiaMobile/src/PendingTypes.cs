@@ -21,12 +21,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
     }
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.ServiceCenters
-{
-    public class ServiceCenterFormPage : BasePage { }                              // J
-    public class ServiceCenterPage : BasePage { }                                  // J
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Views.OperatorManual
 {
     public class OperatorManualPage : BasePage { }                                 // K
@@ -40,16 +34,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.ProductRegistration
 namespace VELTEVEX.PelvoTia.Mobile.Views.User
 {
     public class UserProfilePage : BasePage { }                                    // K
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.FAQ
-{
-    public class FAQPage : BasePage { }                                            // L
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.TOU
-{
-    public class TermsAndPrivacyPage : BasePage { }                                // L
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.Controls
