@@ -7,9 +7,12 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
-    public class MyEquipmentPage : BasePage { }                                    // D
     public class EquipmentDashboardPage : BasePage { }                             // F
     public class UpgradePage : BasePage { }                                        // M
+    public class BleScanPage : BasePage                                            // E
+    {
+        public BleScanPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle) { }
+    }
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
@@ -61,8 +64,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
-    public class ManualHourEntryViewModel : BaseViewModel { }                      // D
-    public class ManualConnectionViewModel : BaseViewModel { }                     // D
     public class BleConnectionViewModel : BaseViewModel { }                        // E
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }

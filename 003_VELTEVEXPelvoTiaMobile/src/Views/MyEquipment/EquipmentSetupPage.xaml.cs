@@ -24,6 +24,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
         public EquipmentSetupPage()
         {
             InitializeComponent();
+            BindingContext = XLabs.Ioc.Resolver.Resolve<VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment.EquipmentSetupViewModel>();
         }
 
         private void InitializeComponent()
@@ -205,7 +206,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
             addButton.SetValue(CustomButtonView.TypeProperty, ButtonType.All);
             addButton.HeightRequest = 50;
             addButton.SetBinding(CustomButtonView.CommandProperty, "AddEquipmentCommand");
-            addButton.Source = FindResource<ImageSource>("plusIcon");
+            addButton.Source = FindResource<string>("plusIcon");
             addButton.Text = Translate("EquipSetup_AddEquip");
             stack.Children.Add(addButton);
 

@@ -1,6 +1,7 @@
 using VELTEVEX.PelvoTia.Mobile.Resx;
 using VELTEVEX.PelvoTia.Mobile.Service;
 using VELTEVEX.PelvoTia.Mobile.ViewModels;
+using VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment;
 using VELTEVEX.Connect.Mobile.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
