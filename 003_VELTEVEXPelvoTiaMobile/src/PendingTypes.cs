@@ -30,21 +30,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.ServiceCenters
     public class ServiceCenterPage : BasePage { }                                  // J
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.OperatorManual
-{
-    public class OperatorManualPage : BasePage { }                                 // K
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.ProductRegistration
-{
-    public class ProductRegistrationPage : BasePage { }                            // K
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.User
-{
-    public class UserProfilePage : BasePage { }                                    // K
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Views.FAQ
 {
     public class FAQPage : BasePage { }                                            // L
@@ -59,7 +44,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 {
     public class DiyVideoWebView : WebView { }                                     // I
     public class PartsShoppingCartWebView : WebView { }                            // I
-    public class ProductRegistrationWebView : WebView { }                          // K
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment

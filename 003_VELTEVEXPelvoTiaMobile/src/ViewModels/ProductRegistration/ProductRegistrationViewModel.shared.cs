@@ -157,7 +157,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ProductRegistration
             return null;
         }
 
-        private async Task<MyEquipment> GetActiveMyEquipmentAsync() => await _equipmentHelper.GetActiveEquipmentAsync();
+        private async Task<VELTEVEX.Connect.Mobile.Models.MyEquipment> GetActiveMyEquipmentAsync() => await _equipmentHelper.GetActiveEquipmentAsync();
 
         /// <summary>
         /// Null becomes an empty value so a missing field still yields "name=" rather than failing.

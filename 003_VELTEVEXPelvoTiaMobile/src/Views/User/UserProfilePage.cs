@@ -7,6 +7,7 @@ using VELTEVEX.PelvoTia.Mobile.Controls;
 using Acr.UserDialogs;
 using XLabs.Ioc;
 using Autofac;
+using VELTEVEX.PelvoTia.Mobile.ViewModels.User;
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.User
 {
@@ -15,9 +16,24 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.User
     /// </summary>
     public partial class UserProfilePage : BasePage
     {
+        private readonly UserProfileViewModel _viewModel;
+
+        private Label FirstNameValidation, LastNameValidation, EmailValidation, ZipValidation, PhoneValidation;
+        private Entry FirstNameEntry, LastNameEntry, EmailAddressEntry, ZipCodeEntry, PhoneNumberEntry;
+        private Picker CountryPicker;
+        private Switch MobilePhoneSwitch;
+
         public UserProfilePage()
         {
             InitializeComponent();
+            _viewModel = Resolver.Resolve<UserProfileViewModel>();
+            BindingContext = _viewModel;
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            await _viewModel.Initialize();
         }
 
         /// <summary>
@@ -72,6 +88,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.User
                 BackgroundColor = GetResource<Color>("entryBackgroundColor"),
                 Title = "Country"
             };
+            CountryPicker.SetBinding(Picker.ItemsSourceProperty, "CountryItems");
             CountryPicker.SetBinding(Picker.SelectedIndexProperty, "CountryPickerSelectedIndex", BindingMode.TwoWay);
             stack.Children.Add(CountryPicker);
 
@@ -97,7 +114,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.User
             var updateButton = new CustomButtonView
             {
                 HeightRequest = 50,
-                Source = GetResource<ImageSource>("profileIcon"),
+                Source = GetResource<string>("profileIcon"),
                 Text = Translate("UserProf_Update")
             };
             updateButton.SetValue(CustomButtonView.TypeProperty, ButtonType.ImageText);
