@@ -8,7 +8,6 @@ using Xamarin.Forms;
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
     public class EquipmentDashboardPage : BasePage { }                             // F
-    public class UpgradePage : BasePage { }                                        // M
     public class BleScanPage : BasePage                                            // E
     {
         public BleScanPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle) { }
