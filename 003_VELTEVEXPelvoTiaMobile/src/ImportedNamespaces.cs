@@ -3,3 +3,5 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.EquipmentList { }
 namespace VELTEVEX.Connect.Mobile.Shared { }
 namespace VELTEVEX.Connect.Mobile.ViewModels { }
 namespace VELTEVEX.PelvoTia.Mobile.Resx { }
+namespace VELTEVEX.PelvoTia.Mobile.Views.MyWork { }
+namespace VELTEVEX.PelvoTia.Mobile.Services.UserDialogsService { }

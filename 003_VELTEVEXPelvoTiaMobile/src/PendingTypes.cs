@@ -9,10 +9,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
     public class EquipmentDashboardPage : BasePage { }                             // F
     public class UpgradePage : BasePage { }                                        // M
-    public class BleScanPage : BasePage                                            // E
-    {
-        public BleScanPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle) { }
-    }
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
@@ -64,7 +60,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
-    public class BleConnectionViewModel : BaseViewModel { }                        // E
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }
 

@@ -32,6 +32,9 @@ namespace VELTEVEX.Connect.Mobile.Models
 
         public bool HasConnected { get; set; }
 
+        /// <summary>Id of the machine's Bluetooth module, once it has connected.</summary>
+        public string DeviceId { get; set; }
+
         public bool Imported { get; set; }
 
         public bool IsRegistered { get; set; }

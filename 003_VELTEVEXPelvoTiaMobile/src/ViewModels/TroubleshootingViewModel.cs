@@ -13,7 +13,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
     {
         private bool _isUpdate;
         private bool _isAfterMarketBle;
-        private MyEquipment _equipment;
+        private VELTEVEX.Connect.Mobile.Models.MyEquipment _equipment;
 
         public string Header { get; private set; }
 
@@ -62,7 +62,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
         /// <summary>
         /// Equipment for the troubleshooting
         /// </summary>
-        public MyEquipment Equipment
+        public VELTEVEX.Connect.Mobile.Models.MyEquipment Equipment
         {
             get
             {

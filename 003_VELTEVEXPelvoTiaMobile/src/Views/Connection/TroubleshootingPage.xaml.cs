@@ -8,7 +8,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.Connection
     {
         private readonly TroubleshootingViewModel _viewModel;
 
-        public TroubleshootingPage(MyEquipment equipment, bool isAfterMarketBle, bool isUpdate)
+        public TroubleshootingPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle, bool isUpdate)
         {
             // InitializeComponent must run first so the XAML controls exist before bindings
             // attach.

@@ -10,7 +10,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 	{
 		BleConnectionViewModel _viewModel;
 
-		public BleConnectionPage (MyEquipment equipment, bool isAfterMarkertBle, bool isUpdate)
+		public BleConnectionPage (VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarkertBle, bool isUpdate)
 		{
 			InitializeComponent ();
 
