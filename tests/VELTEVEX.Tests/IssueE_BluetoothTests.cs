@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidHost;
+using Plugin.BLE;
+using StandIn;
+using VELTEVEX.Connect.Mobile.Service;
+using VELTEVEX.Connect.Mobile.Stores.Interfaces;
+using VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment;
+using VELTEVEX.PelvoTia.Mobile.Views.Connection;
+using VELTEVEX.PelvoTia.Mobile.Views.MyEquipment;
+using Xamarin.Forms;
+using XLabs.Ioc;
+using Xunit;
+
+namespace VELTEVEX.Tests
+{
+    /// <summary>
+    /// Issue E: a machine is added over Bluetooth from the simulated machines in range, and its hours are read.
+    /// </summary>
+    public class IssueE_BluetoothTests : IDisposable
+    {
+        const string DeviceId = "3f2a6c1e-8b47-4d2a-9e51-0c7d1b2a4e01";
+        readonly string _devices = Path.Combine(SignedInPhone.NewFolder(), "devices.json");
+
+        public IssueE_BluetoothTests()
+        {
+            HostSettings.BleDevicesFile = _devices;
+        }
+
+        public void Dispose()
+        {
+            HostSettings.BleDevicesFile = null;
+            CrossBluetoothLE.Current.Adapter.ScanTimeout = 10000;
+        }
+
+        void InRange(double hours)
+        {
+            File.WriteAllText(_devices, "[{\"name\":\"PT Hour Meter 4021\",\"id\":\"" + DeviceId + "\",\"rssi\":-58,\"hours\":" + hours.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"voltage\":12.6}]");
+        }
+
+        /// <summary>From My Equipment: setup by serial number, "Yes" to the Bluetooth kit, Connect on the checklist.</summary>
+        static void ScanForMachine(Phone phone)
+        {
+            phone.Do("tap Add Equipment");
+            phone.WaitFor("entry: (Serial number)");
+            phone.Do("type 6 PT21000101");
+            phone.Do("type 14 Front lawn");
+            phone.Do("tap Add Equipment");
+            phone.WaitFor("Bluetooth kit");
+            phone.Do("tap Yes");
+            phone.WaitFor("Searching for equipment");
+            phone.Do("tap Connect");
+        }
+
+        [Fact]
+        public async Task ConnectingASimulatedMachineStoresTheHoursItsBytesCarry()
+        {
+            InRange(37.5);
+            using (var phone = SignedInPhone.Start())
+            {
+                ScanForMachine(phone);
+                phone.WaitFor("row: PT Hour Meter 4021");
+                // The row's button is the machine: tapping it runs the page's command with the row's item.
+                phone.Run(() =>
+                {
+                    var viewModel = (BleConnectionViewModel)phone.CurrentPage.BindingContext;
+                    viewModel.ConnectionButtonCommand.Execute(viewModel.DeviceList.Single());
+                });
+                phone.WaitFor("Starting Hours");
+                Assert.IsType<OffsetHoursPage>(phone.CurrentPage);
+                phone.Do("tap plus.png");
+                phone.Do("tap plus.png");
+                phone.Do("tap Add Equipment");
+                phone.WaitFor("Equipment added.");
+
+                var store = phone.Run(() => Resolver.Resolve<IMyEquipmentStore>());
+                var machine = (await store.GetItemsAsync()).Single();
+                Assert.Equal(DeviceId, machine.DeviceId);
+                Assert.True(machine.HasConnected);
+                Assert.Equal(37.5, machine.HoursRun);
+                Assert.Equal(2, machine.BaseHours);
+
+                // Connected, the machine's hour meter is read again.
+                InRange(41.25);
+                double? sent = null;
+                var connectionManager = phone.Run(() => Resolver.Resolve<IConnectionManager>());
+                phone.Run(() => MessagingCenter.Subscribe<IConnectionManager, double>(this, "Active Hour Changed", (s, hours) => sent = hours));
+                await connectionManager.Connect();
+
+                Assert.True(connectionManager.ActiveEquipmentConnected);
+                Assert.Equal(41.25, (await store.GetItemsAsync()).Single().HoursRun);
+                Assert.Equal(43.25, sent);
+                Assert.Empty(phone.Errors);
+            }
+        }
+
+        [Fact]
+        public void AScanThatFindsNothingLeadsToTroubleshooting()
+        {
+            File.WriteAllText(_devices, "");
+            CrossBluetoothLE.Current.Adapter.ScanTimeout = 1000;
+            using (var phone = SignedInPhone.Start())
+            {
+                ScanForMachine(phone);
+
+                phone.WaitFor("Could not connect");
+                Assert.IsType<TroubleshootingPage>(phone.CurrentPage);
+                phone.Do("tap No");
+                phone.WaitFor("How many hours");
+                Assert.IsType<ManualConnectionPage>(phone.CurrentPage);
+            }
+        }
+    }
+}
