@@ -8,10 +8,6 @@ using Xamarin.Forms;
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
     public class EquipmentDashboardPage : BasePage { }                             // F
-    public class BleScanPage : BasePage                                            // E
-    {
-        public BleScanPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle) { }
-    }
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
@@ -47,7 +43,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
-    public class BleConnectionViewModel : BaseViewModel { }                        // E
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }
 
