@@ -6,6 +6,7 @@ using VELTEVEX.Connect.Mobile.Helpers;
 using VELTEVEX.Connect.Mobile.Models;
 using VELTEVEX.Connect.Mobile.Service;
 using VELTEVEX.Connect.Mobile.Stores.Interfaces;
+using VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment;
 using VELTEVEX.PelvoTia.Mobile.Views.MyEquipment;
 using XLabs.Ioc;
 using Xunit;
@@ -39,11 +40,26 @@ namespace VELTEVEX.Tests
             return folder;
         }
 
-        /// <summary>From the upgrade page: the chosen button, then the machine added by hand with 50 hours.</summary>
-        static void CarryOver(Phone phone, string button)
+        /// <summary>From the upgrade page: the chosen button, then the machine added by hand with 50 hours, or over Bluetooth.</summary>
+        static void CarryOver(Phone phone, string button, bool bluetooth = false)
         {
             phone.Do("tap " + button);
             phone.WaitFor("[Enter Manually]");
+            if (bluetooth)
+            {
+                phone.Do("answer Connect");
+                phone.WaitFor("Searching for equipment");
+                phone.Do("tap Connect");
+                phone.WaitFor("row: PT Hour Meter 4021");
+                // The row's button is the machine: it runs the page's command with the row's item.
+                phone.Run(() =>
+                {
+                    var viewModel = (BleConnectionViewModel)phone.CurrentPage.BindingContext;
+                    viewModel.ConnectionButtonCommand.Execute(viewModel.DeviceList.First());
+                });
+                phone.WaitFor("Equipment added.");
+                return;
+            }
             phone.Do("answer Enter Manually");
             var entry = phone.WaitFor("entry: ").Split('\n').First(l => l.Contains(". entry: ")).Trim().Split('.')[0];
             phone.Do("type " + entry + " 50");
@@ -88,9 +104,9 @@ namespace VELTEVEX.Tests
             var backend = SignedInPhone.NewFolder();
             using (var phone = SignedInPhone.Start("erin", data, backend))
             {
-                CarryOver(phone, "Start Fresh");
+                CarryOver(phone, "Start Fresh", bluetooth: true);
                 var machine = TheMachine(phone);
-                Assert.Equal("PT21000101", machine.SerialNumber);
+                Assert.Equal(new object[] { "PT21000101", true }, new object[] { machine.SerialNumber, machine.HasConnected });
                 var records = phone.Run(() => Resolver.Resolve<IMyMaintenanceRecordsStore>().GetItemsAsync()).GetAwaiter().GetResult();
                 Assert.DoesNotContain(records, r => r.MyEquipmentId == machine.Id);
                 Assert.True(Settings.LegacyUpgradeComplete);

@@ -67,8 +67,6 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             {
                 await ImportLegacyMaintenanceRecords(PassThroughEquipment);
             }
-            else if (Settings.LegacyUpgradeInProgress)
-                await _upgradeService.Complete();
 
             NavigationService.RefreshNav();
             HideLoadingDialog();
