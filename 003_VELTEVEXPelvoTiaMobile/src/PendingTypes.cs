@@ -7,9 +7,7 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
-    public class MyEquipmentPage : BasePage { }                                    // D
     public class EquipmentDashboardPage : BasePage { }                             // F
-    public class UpgradePage : BasePage { }                                        // M
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
@@ -21,33 +19,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
     }
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.OperatorManual
-{
-    public class OperatorManualPage : BasePage { }                                 // K
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.ProductRegistration
-{
-    public class ProductRegistrationPage : BasePage { }                            // K
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.User
-{
-    public class UserProfilePage : BasePage { }                                    // K
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Controls
 {
     public class DiyVideoWebView : WebView { }                                     // I
     public class PartsShoppingCartWebView : WebView { }                            // I
-    public class ProductRegistrationWebView : WebView { }                          // K
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
-    public class ManualHourEntryViewModel : BaseViewModel { }                      // D
-    public class ManualConnectionViewModel : BaseViewModel { }                     // D
-    public class BleConnectionViewModel : BaseViewModel { }                        // E
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }
 

@@ -4,7 +4,9 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Converters
 {
-    /// <summary>true for false and false for true.</summary>
+    /// <summary>
+    /// True becomes false and false becomes true, both ways.
+    /// </summary>
     public class InverseBooleanConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
