@@ -5,3 +5,7 @@ namespace VELTEVEX.Connect.Mobile.ViewModels { }
 namespace VELTEVEX.PelvoTia.Mobile.Resx { }
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyWork { }
 namespace VELTEVEX.PelvoTia.Mobile.Services.UserDialogsService { }
+namespace VELTEVEX.PelvoTia.Mobile.Utilities { }
+namespace VELTEVEX.PelvoTia.Core.Utilities { }
+namespace VELTEVEX.PelvoTia.Mobile.Resources { }
+namespace VELTEVEX.PelvoTia.Mobile.Helpers { }

@@ -4,9 +4,7 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Converters
 {
-    /// <summary>
-    /// True becomes false and false becomes true, both ways.
-    /// </summary>
+    /// <summary>true for false and false for true.</summary>
     public class InverseBooleanConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
