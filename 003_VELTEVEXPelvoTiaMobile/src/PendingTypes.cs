@@ -12,15 +12,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
     public class UpgradePage : BasePage { }                                        // M
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
-{
-    public class MaintenanceRecordsPage : BasePage { }                             // H
-    public class MaintenanceDetailsPage : BasePage                                 // H
-    {
-        public MaintenanceDetailsPage(ObservableCollection<MyMaintenanceRecords> allMaintenanceRecords, MyMaintenanceRecords currentMaintenanceRecord, double activeHourCount) { }
-    }
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Views.ServiceCenters
 {
     public class ServiceCenterFormPage : BasePage { }                              // J
@@ -52,6 +43,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.TOU
     public class TermsAndPrivacyPage : BasePage { }                                // L
 }
 
+namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
+{
+    public class DiyPage : BasePage                                                // I
+    {
+        public DiyPage(MaintenanceType maintenanceType, Equipment activeEquipment) { }
+    }
+}
+
 namespace VELTEVEX.PelvoTia.Mobile.Controls
 {
     public class DiyVideoWebView : WebView { }                                     // I
@@ -67,7 +66,3 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
-{
-    public class MaintenanceDetailsViewModel : BaseViewModel { }                   // H
-}
