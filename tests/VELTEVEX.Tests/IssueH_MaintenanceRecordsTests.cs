@@ -21,12 +21,11 @@ namespace VELTEVEX.Tests
     /// <summary>Issue H: the maintenance log, its filter, a maintenance's details and reset, editing and deleting a record.</summary>
     public class IssueH_MaintenanceRecordsTests
     {
-        /// <summary>Starts the phone signed in with an active PT21 at the given hours and one record per (type, hours, days ago).</summary>
+        /// <summary>Starts the phone signed in (alice) with an active PT21 at the given hours and one record per (type, hours, days ago).</summary>
         internal static (Phone phone, MyEquipment machine) StartWithMachine(double hours, params (string type, double hours, int daysAgo)[] records)
         {
-            var root = Path.Combine(Path.GetTempPath(), "veltevex-tests", Guid.NewGuid().ToString("N"));
-            var phone = Phone.StartApp(Path.Combine(root, "phone"), Path.Combine(root, "backend"));
-            var machine = new MyEquipment { Id = Guid.NewGuid().ToString(), EquipmentId = "eq-pt21", Nickname = "Front lawn", SerialNumber = "PT21000101", ModelNumber = "PT21-4150", HoursRun = hours, CreatedAt = DateTimeOffset.Now, UpdatedAt = DateTimeOffset.Now };
+            var phone = SignedInPhone.Start();
+            var machine = new MyEquipment { Id = Guid.NewGuid().ToString(), UserProfileId = "sid:alice", EquipmentId = "eq-pt21", Nickname = "Front lawn", SerialNumber = "PT21000101", ModelNumber = "PT21-4150", HoursRun = hours, CreatedAt = DateTimeOffset.Now, UpdatedAt = DateTimeOffset.Now };
             Task.Run(async () =>
             {
                 await Resolver.Resolve<IMyEquipmentStore>().InsertAsync(machine);
@@ -81,8 +80,8 @@ namespace VELTEVEX.Tests
                 // Only the air filter (due at 25) is due: the alert offers its details.
                 phone.WaitFor("air filter");
                 phone.Do("answer View");
-                Assert.IsType<MaintenanceDetailsPage>(phone.CurrentPage);
                 Assert.Contains("Due at 25 hrs", phone.WaitFor("Air Filter"));
+                Assert.IsType<MaintenanceDetailsPage>(phone.CurrentPage);
 
                 var alerts = phone.Run(() => (MaintenanceAlertService)Resolver.Resolve<IMaintenanceAlertService>());
                 Assert.Contains(alerts.EquipmentAlertInfoMapping[machine.Id], a => a.CurrentRecord.MaintenanceTypeId == "eq-pt21-airfilter");
