@@ -2,3 +2,4 @@
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.EquipmentList { }
 namespace VELTEVEX.Connect.Mobile.Shared { }
 namespace VELTEVEX.Connect.Mobile.ViewModels { }
+namespace VELTEVEX.PelvoTia.Mobile.Resources { }

@@ -8,7 +8,6 @@ using Xamarin.Forms;
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
     public class MyEquipmentPage : BasePage { }                                    // D
-    public class EquipmentDashboardPage : BasePage { }                             // F
     public class UpgradePage : BasePage { }                                        // M
 }
 

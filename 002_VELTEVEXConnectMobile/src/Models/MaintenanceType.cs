@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace VELTEVEX.Connect.Mobile.Models
 {
     /// <summary>
@@ -34,5 +36,9 @@ namespace VELTEVEX.Connect.Mobile.Models
         public string PartsListResourceKey { get; set; }
 
         public string VideoResourceKey { get; set; }
+
+        /// <summary>Hours left before this item of the active machine is due (invariant text), set by the dashboard.</summary>
+        [JsonIgnore]
+        public string CountdownText { get; set; }
     }
 }

@@ -34,6 +34,9 @@ namespace VELTEVEX.Connect.Mobile.Models
         /// record at 0 hours (when the type has one), else the hours interval.
         /// </summary>
         [JsonIgnore]
+        public string InnerImagePath => MaintenanceType?.MaintenanceNameKey?.ToLowerInvariant() + ".png";
+
+        [JsonIgnore]
         public double HourToFireMaintenance =>
             HoursRecorded + (HoursRecorded == 0 && MaintenanceType?.BreakInInterval != 0
                 ? MaintenanceType?.BreakInInterval ?? 0

@@ -1,5 +1,7 @@
 using VELTEVEX.Connect.Mobile;
 using System;
+using System.Collections.Generic;
+using VELTEVEX.Connect.Mobile.Models;
 using System.Threading.Tasks;
 
 namespace VELTEVEX.Connect.Mobile.Service
@@ -44,5 +46,11 @@ namespace VELTEVEX.Connect.Mobile.Service
 		/// </summary>
 		/// <returns>Task.</returns>
 		Task RefreshCachedItems();
+
+		/// <summary>
+		/// The machine's maintenance items: the newest record of each scheduled type, or a record
+		/// at 0 hours for a type never done, in item order.
+		/// </summary>
+		Task<List<MyMaintenanceRecords>> GetMaintenanceRecordList(MyEquipment equipment);
 	}
 }

@@ -70,7 +70,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
             await RefreshCachedItems();
         }
 
-        private async Task<List<MyMaintenanceRecords>> GetMaintenanceRecordList(MyEquipment equipment)
+        public async Task<List<MyMaintenanceRecords>> GetMaintenanceRecordList(MyEquipment equipment)
         {
             var maintenanceTypeList = (await _maintenanceTypeStore
                             .GetMaintenanceTypeByEquipmentId(equipment.EquipmentId))
@@ -112,7 +112,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                     DateEntered = DateTimeOffset.Now,
                     Description = maintenanceType.MaintenanceName,
                     MyEquipment = equipment,
-                    MyEquipmentId = equipment.EquipmentId,
+                    MyEquipmentId = equipment.Id,
                     EnteredByUserProfileId = _authenticator.UserId,
                     Id = Guid.NewGuid().ToString()
                 }))
@@ -141,17 +141,17 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
 
             // Counters and the hour baseline are reset only when the active equipment id has
             // changed since the last refresh. The recalculation then runs against a baseline of 0,
-            // so the throttle lets the machine's current HoursRun through.
+            // so the throttle lets the machine's current total hours through.
             if ((_activeEquipmentId != null && !_activeEquipmentId.Equals(Settings.ActiveEquipmentId)) || (_activeEquipmentId == null && Settings.ActiveEquipmentId != null))
             {
                 _previousHourCount = 0;
                 _activeEquipmentId = equipment.Id;
                 ActiveEquipmentTotalAlerts = 0;
-                CalculateActiveEquipmentAlerts(this, equipment.HoursRun);
+                CalculateActiveEquipmentAlerts(this, equipment.TotalHoursRun);
             }
 
             // The baseline is set after the possible recalculation, because that call sets
-            // _previousHourCount to HoursRun itself. Later updates are throttled against
+            // _previousHourCount to those hours itself. Later updates are throttled against
             // TotalHoursRun.
             _previousHourCount = equipment.TotalHoursRun;
         }
@@ -337,7 +337,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         await _navigationService.CurrentNavigation.PopToRootAsync();
-                        MessagingCenter.Send(this, "Navigate Menu", MenuType.Dashboard);
+                        MessagingCenter.Send<IMaintenanceAlertService, MenuType>(this, "Navigate Menu", MenuType.Dashboard);
                     });
                 }
             }

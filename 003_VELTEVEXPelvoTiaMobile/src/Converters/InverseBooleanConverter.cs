@@ -1,0 +1,14 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace VELTEVEX.PelvoTia.Mobile.Converters
+{
+    /// <summary>True becomes false and false true, both ways.</summary>
+    public class InverseBooleanConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
+    }
+}
