@@ -7,8 +7,11 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 {
-    public class MyEquipmentPage : BasePage { }                                    // D
     public class UpgradePage : BasePage { }                                        // M
+    public class BleScanPage : BasePage                                            // E
+    {
+        public BleScanPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle) { }
+    }
 }
 
 namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
@@ -60,8 +63,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
-    public class ManualHourEntryViewModel : BaseViewModel { }                      // D
-    public class ManualConnectionViewModel : BaseViewModel { }                     // D
     public class BleConnectionViewModel : BaseViewModel { }                        // E
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }

@@ -39,7 +39,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             _myEquipmentStore = myEquipmentStore;
 
             DashboardClickCommand = new Command(() => { });
-            TimeClickCommand = new Command(() => { });
+            TimeClickCommand = new Command(async () => await NavigationService.CurrentNavigation.PushAsync(new ManualHourEntryPage()));
             MaintenanceItemSelectedCommand = new Command<SelectedItemChangedEventArgs>(async e => await MaintenanceItemSelected(e));
         }
 
