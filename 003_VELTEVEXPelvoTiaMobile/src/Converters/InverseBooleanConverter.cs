@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Converters
 {
-    /// <summary>true becomes false and false becomes true, both ways.</summary>
+    /// <summary>True becomes false and false true, both ways.</summary>
     public class InverseBooleanConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
