@@ -210,6 +210,11 @@ namespace AndroidHost
                     }
                     if (target is DatePicker date) { date.Date = DateTime.Parse(choice); return null; }
                     return "not a picker";
+                case "slide":
+                    var slider = Find(rest).Element as Slider;
+                    if (slider == null) return "not a slider";
+                    slider.Value = slider.Maximum;
+                    return null;
                 case "swipe":
                     var scroll = FormsApplicationActivity.VisibleElements(Activity.CurrentPage, false).OfType<ScrollView>().FirstOrDefault(s => s.Orientation == ScrollOrientation.Horizontal && s.Width > 0);
                     if (scroll == null) return "nothing to swipe";
@@ -218,7 +223,7 @@ namespace AndroidHost
                     ((IScrollViewController)scroll).SetScrolledPosition(x, scroll.ScrollY);
                     return null;
             }
-            return "commands: tap N|text, type N text, pick N item, swipe left|right, back, menu, answer text, quit";
+            return "commands: tap N|text, type N text, pick N item, slide N, swipe left|right, back, menu, answer text, quit";
         }
 
         string Back(AlertDialog dialog)
@@ -311,6 +316,7 @@ namespace AndroidHost
                 case DatePicker date: return "date: " + date.Date.ToString("yyyy-MM-dd") + disabled;
                 case Switch toggle: return "switch: " + (toggle.IsToggled ? "on" : "off") + disabled;
                 case CheckBox check: return "checkbox: " + (check.IsChecked ? "[x]" : "[ ]") + disabled;
+                case Slider slider: return "slider: " + slider.Value + " of " + slider.Maximum + disabled;
                 case WebView web:
                     return "web: " + (web.Source is UrlWebViewSource url ? url.Url : System.Text.RegularExpressions.Regex.Replace((web.Source as HtmlWebViewSource)?.Html ?? "", "<[^>]*>|\\s+", " ").Trim());
                 case Image image when Tappable(image) || Platform.GetRenderer(image) != null:
