@@ -23,8 +23,13 @@ namespace VELTEVEX.Tests
     {
         /// <summary>Starts the phone signed in (alice) with an active PT21 at the given hours and one record per (type, hours, days ago).</summary>
         internal static (Phone phone, MyEquipment machine) StartWithMachine(double hours, params (string type, double hours, int daysAgo)[] records)
+            => StartWithMachine(false, hours, records);
+
+        /// <summary>As above; with restart, the app is then quit and started again on the same folders.</summary>
+        internal static (Phone phone, MyEquipment machine) StartWithMachine(bool restart, double hours, params (string type, double hours, int daysAgo)[] records)
         {
-            var phone = SignedInPhone.Start();
+            string data = SignedInPhone.NewFolder(), backend = SignedInPhone.NewFolder();
+            var phone = SignedInPhone.Start("alice", data, backend);
             var machine = new MyEquipment { Id = Guid.NewGuid().ToString(), UserProfileId = "sid:alice", EquipmentId = "eq-pt21", Nickname = "Front lawn", SerialNumber = "PT21000101", ModelNumber = "PT21-4150", HoursRun = hours, CreatedAt = DateTimeOffset.Now, UpdatedAt = DateTimeOffset.Now };
             Task.Run(async () =>
             {
@@ -38,6 +43,11 @@ namespace VELTEVEX.Tests
                 await Resolver.Resolve<IActiveEquipmentHelper>().Set(machine.Id);
             }).Wait();
             phone.WaitIdle();
+            if (restart)
+            {
+                phone.Dispose();
+                phone = Phone.StartApp(data, backend);
+            }
             return (phone, machine);
         }
 
@@ -74,20 +84,20 @@ namespace VELTEVEX.Tests
         [Fact]
         public void SlidingTheResetRecordsTheMaintenanceAtTheCurrentHoursAndClearsItsAlert()
         {
-            var (phone, machine) = StartWithMachine(30, ("oilchange", 5, 20), ("blades", 10, 5));
+            // After a restart, as the alert service then holds no cached machine.
+            var (phone, machine) = StartWithMachine(true, 30, ("oilchange", 5, 20), ("blades", 10, 5));
             using (phone)
             {
-                // Only the air filter (due at 25) is due: the alert offers its details.
-                phone.WaitFor("air filter");
-                phone.Do("answer View");
+                // Only the air filter (due at 25) is due; its dashboard item opens its details.
+                phone.WaitFor("AIR FILTER");
+                phone.Do("tap AIR FILTER");
                 Assert.Contains("Due at 25 hrs", phone.WaitFor("Air Filter"));
                 Assert.IsType<MaintenanceDetailsPage>(phone.CurrentPage);
 
                 var alerts = phone.Run(() => (MaintenanceAlertService)Resolver.Resolve<IMaintenanceAlertService>());
                 Assert.Contains(alerts.EquipmentAlertInfoMapping[machine.Id], a => a.CurrentRecord.MaintenanceTypeId == "eq-pt21-airfilter");
 
-                phone.Run(() => { var slider = FindSlider(phone.CurrentPage); slider.Value = slider.Maximum; });
-                Assert.Contains("Mark this maintenance as done", phone.Screen());
+                Assert.Contains("Mark this maintenance as done", phone.Do("slide slider"));
                 var screen = phone.Do("answer OK");
 
                 Assert.Contains("Maintenance recorded.", screen);

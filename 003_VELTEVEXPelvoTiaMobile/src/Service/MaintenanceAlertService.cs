@@ -191,11 +191,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
 
         private async void RemoveResetMaintenance(object sender, string resetMaintenanceTypeId)
         {
-            if (_activeEquipmentId != null)
+            // After a start no hour change has cached the active machine yet; a reset is always of
+            // the active machine.
+            var activeEquipmentId = _activeEquipmentId ?? Settings.ActiveEquipmentId;
+            if (activeEquipmentId != null)
             {
-                if (EquipmentAlertInfoMapping.ContainsKey(_activeEquipmentId))
+                if (EquipmentAlertInfoMapping.ContainsKey(activeEquipmentId))
                 {
-                    var maintenanceAlertInfo = EquipmentAlertInfoMapping[_activeEquipmentId]?.ToList();
+                    var maintenanceAlertInfo = EquipmentAlertInfoMapping[activeEquipmentId]?.ToList();
                     if (maintenanceAlertInfo != null)
                     {
                         var current = maintenanceAlertInfo.Count;
@@ -204,7 +207,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                             .Where(x => x.CurrentRecord.MaintenanceTypeId != resetMaintenanceTypeId).ToList();
                         var newAlertCount = itemsOutstanding.Count;
 
-                        EquipmentAlertInfoMapping[_activeEquipmentId] = itemsOutstanding;
+                        EquipmentAlertInfoMapping[activeEquipmentId] = itemsOutstanding;
                         ActiveEquipmentTotalAlerts = newAlertCount;
 
                         // The total drops by the number of alerts removed for the reset type.
