@@ -4,3 +4,4 @@ namespace VELTEVEX.Connect.Mobile.Shared { }
 namespace VELTEVEX.Connect.Mobile.ViewModels { }
 namespace VELTEVEX.PelvoTia.Mobile.Resources { }
 namespace VELTEVEX.PelvoTia.Mobile.Resx { }
+namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Base { }

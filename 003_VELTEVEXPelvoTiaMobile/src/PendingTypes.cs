@@ -45,18 +45,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.TOU
     public class TermsAndPrivacyPage : BasePage { }                                // L
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
-{
-    public class DiyPage : BasePage                                                // I
-    {
-        public DiyPage(MaintenanceType maintenanceType, Equipment activeEquipment) { }
-    }
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.Controls
 {
-    public class DiyVideoWebView : WebView { }                                     // I
-    public class PartsShoppingCartWebView : WebView { }                            // I
     public class ProductRegistrationWebView : WebView { }                          // K
 }
 

@@ -394,7 +394,9 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
 
         private void InitializeMaintenanceVideos(MaintenanceType maintType)
         {
-            if (!string.IsNullOrEmpty(maintType?.VideoResourceKey))
+            // As with the steps and parts, the list is filled only while empty, so coming back to
+            // the page does not repeat the videos.
+            if (!string.IsNullOrEmpty(maintType?.VideoResourceKey) && !DiyVideos.Any())
             {
                 var result = ParseJsonFromKey<List<Video>>(maintType.VideoResourceKey);
                 if (result != null)
