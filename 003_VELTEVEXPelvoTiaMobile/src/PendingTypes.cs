@@ -5,32 +5,8 @@ using System.Collections.ObjectModel;
 using VELTEVEX.Connect.Mobile.Models;
 using Xamarin.Forms;
 
-namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
-{
-    public class EquipmentDashboardPage : BasePage { }                             // F
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
-{
-    public class MaintenanceRecordsPage : BasePage { }                             // H
-    public class MaintenanceDetailsPage : BasePage                                 // H
-    {
-        public MaintenanceDetailsPage(ObservableCollection<MyMaintenanceRecords> allMaintenanceRecords, MyMaintenanceRecords currentMaintenanceRecord, double activeHourCount) { }
-    }
-}
-
-namespace VELTEVEX.PelvoTia.Mobile.Controls
-{
-    public class DiyVideoWebView : WebView { }                                     // I
-    public class PartsShoppingCartWebView : WebView { }                            // I
-}
-
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
     public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }
 
-namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
-{
-    public class MaintenanceDetailsViewModel : BaseViewModel { }                   // H
-}
