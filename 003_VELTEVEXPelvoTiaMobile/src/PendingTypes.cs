@@ -11,6 +11,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
     public class BleScanPage : BasePage                                            // E
     {
         public BleScanPage(VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle) { }
+        public BleScanPage() { }
     }
 }
 
@@ -63,6 +64,5 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 {
     public class BleConnectionViewModel : BaseViewModel { }                        // E
-    public class EquipmentProfileViewModel : BaseViewModel { }                     // G
 }
 

@@ -33,6 +33,9 @@ namespace StandIn
         /// <summary>VELTEVEX_SCAN: the code that the camera's barcode scan reads; unset, the scan is cancelled.</summary>
         public static string ScanResult { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_SCAN");
 
+        /// <summary>VELTEVEX_PHOTO: the picture that the camera takes and the photo gallery hands; unset, there is no camera and no photo is chosen.</summary>
+        public static string PhotoFile { get; set; } = Environment.GetEnvironmentVariable("VELTEVEX_PHOTO");
+
         public static string EnsureFolder(string folder)
         {
             Directory.CreateDirectory(folder);

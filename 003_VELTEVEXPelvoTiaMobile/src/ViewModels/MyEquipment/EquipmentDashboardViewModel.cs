@@ -38,7 +38,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             _maintenanceAlertService = maintenanceAlertService;
             _myEquipmentStore = myEquipmentStore;
 
-            DashboardClickCommand = new Command(() => { });
+            DashboardClickCommand = new Command(async () => await NavigationService.CurrentNavigation.PushAsync(new EquipmentProfilePage()));
             TimeClickCommand = new Command(async () => await NavigationService.CurrentNavigation.PushAsync(new ManualHourEntryPage()));
             MaintenanceItemSelectedCommand = new Command<SelectedItemChangedEventArgs>(async e => await MaintenanceItemSelected(e));
         }

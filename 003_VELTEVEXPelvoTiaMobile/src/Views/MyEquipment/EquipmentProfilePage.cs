@@ -226,7 +226,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
                 Type = VELTEVEX.PelvoTia.Mobile.Controls.ButtonType.ImageText,
                 Text = "EquipProfPage_UpdateProfileButton".Translate(),
                 HeightRequest = 50,
-                Source = (ImageSource)Application.Current.Resources["profileIcon"]
+                Source = ImageSource.FromFile((string)Application.Current.Resources["profileIcon"])
             };
             UpdateProfileButton.SetBinding(CustomButtonView.CommandProperty, "UpdateProfileCommand");
             var ub_cv = new ContentView()
