@@ -4,11 +4,17 @@ using Xamarin.Forms;
 
 namespace VELTEVEX.PelvoTia.Mobile.Converters
 {
-    /// <summary>True becomes false and false true, both ways.</summary>
+    /// <summary>true for false and false for true.</summary>
     public class InverseBooleanConverter : IValueConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(bool)value;
+        }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => !(value is bool b && b);
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(bool)value;
+        }
     }
 }
