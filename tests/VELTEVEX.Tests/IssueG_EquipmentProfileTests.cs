@@ -44,6 +44,30 @@ namespace VELTEVEX.Tests
         }
 
         [Fact]
+        public void MachineCountedOverBluetoothConvertsToHoursByHandKeepingItsTotal()
+        {
+            using (var phone = SignedInPhone.Start())
+            {
+                var machine = IssueF_DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 2);
+                machine.HoursRun = 10;
+                machine.HasConnected = true;
+                phone.Run(() => Resolver.Resolve<IMyEquipmentStore>().UpdateAsync(machine)).GetAwaiter().GetResult();
+
+                phone.Do("tap Front lawn");
+                phone.Do("tap Track hours by hand");
+                phone.WaitFor("Stop using Bluetooth and enter hours by hand for this equipment?");
+                phone.Do("answer Confirm");
+                var screen = phone.WaitFor("total hours");
+
+                Assert.Contains("This equipment now uses hours entered by hand.", screen);
+                var stored = Stored(phone, machine.Id);
+                Assert.False(stored.HasConnected);
+                Assert.Equal(12, stored.BaseHours);
+                Assert.Equal(0, stored.HoursRun);
+            }
+        }
+
+        [Fact]
         public void PhotoTakenIsSyncedAndShownFromItsCopyOnAnotherPhone()
         {
             var backend = SignedInPhone.NewFolder();
