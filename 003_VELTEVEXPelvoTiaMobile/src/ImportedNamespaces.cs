@@ -8,6 +8,5 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyWork { }
 namespace VELTEVEX.PelvoTia.Mobile.Services.UserDialogsService { }
 namespace VELTEVEX.PelvoTia.Mobile.Utilities { }
 namespace VELTEVEX.PelvoTia.Core.Utilities { }
-namespace VELTEVEX.PelvoTia.Mobile.Resources { }
 namespace VELTEVEX.PelvoTia.Mobile.Helpers { }
 namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Base { }
