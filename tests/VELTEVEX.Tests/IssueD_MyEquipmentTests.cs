@@ -43,7 +43,9 @@ namespace VELTEVEX.Tests
             phone.WaitFor("How many hours");
             phone.Do("type 4 " + hours);
             phone.Do("tap Add Equipment");
-            phone.WaitFor("Equipment added.");
+            // Past the oil change's break-in the dashboard's alert comes up; it is issue F's.
+            if (phone.WaitFor("Equipment added.").Contains("alert: "))
+                phone.Do("answer Cancel");
         }
 
         [Fact]
