@@ -392,6 +392,20 @@ namespace Xamarin.Forms.Platform.Android
             {
                 page.IsPlatformEnabled = true;
                 if (!_shown.Contains(page)) { _shown.Add(page); page.SendAppearing(); }
+                // A carousel shows its current item, made from its template.
+                foreach (var carousel in VisibleElements(page, false).OfType<CarouselView>().ToList())
+                {
+                    var items = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                    var item = carousel.Position >= 0 && carousel.Position < items.Count ? items[carousel.Position] : null;
+                    var shown = ((IElementController)carousel).LogicalChildren.OfType<View>().FirstOrDefault();
+                    if (shown != null && shown.BindingContext == item) continue;
+                    if (shown != null) carousel.RemoveLogicalChild(shown);
+                    var template = carousel.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, carousel) : carousel.ItemTemplate;
+                    if (item == null || template == null) continue;
+                    var view = (View)template.CreateContent();
+                    view.BindingContext = item;
+                    carousel.AddLogicalChild(view);
+                }
                 foreach (var element in VisibleElements(page, false).ToList())
                 {
                     if (!(element is VisualElement visual)) continue;

@@ -217,6 +217,13 @@ namespace AndroidHost
                     return null;
                 case "swipe":
                     var scroll = FormsApplicationActivity.VisibleElements(Activity.CurrentPage, false).OfType<ScrollView>().FirstOrDefault(s => s.Orientation == ScrollOrientation.Horizontal && s.Width > 0);
+                    var carousel = FormsApplicationActivity.VisibleElements(Activity.CurrentPage, false).OfType<CarouselView>().FirstOrDefault();
+                    if (scroll == null && carousel != null)
+                    {
+                        var count = carousel.ItemsSource?.Cast<object>().Count() ?? 0;
+                        carousel.Position = Math.Max(0, Math.Min(carousel.Position + (rest == "right" ? -1 : 1), count - 1));
+                        return null;
+                    }
                     if (scroll == null) return "nothing to swipe";
                     var x = scroll.ScrollX + (rest == "right" ? -scroll.Width : scroll.Width);
                     x = Math.Max(0, Math.Min(x, scroll.ContentSize.Width - scroll.Width));
@@ -273,6 +280,12 @@ namespace AndroidHost
                     skip.Add(cell);
                     var row = ((ITemplatedItemsView<Cell>)list).TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext);
                     items.Add(new Item { Element = cell, List = list, Row = row, Text = "row: " + CellText(cell) });
+                    // The views in the row that take a tap of their own, each its own item.
+                    foreach (var inner in FormsApplicationActivity.VisibleElements(cell).OfType<View>().Where(v => v is Button || v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
+                    {
+                        var labels = string.Join(" | ", FormsApplicationActivity.VisibleElements(inner).Select(LabelText).Where(s => !string.IsNullOrEmpty(s)));
+                        items.Add(new Item { Element = inner, Text = inner is Button || labels == "" ? Describe(inner) ?? "link: " + inner.GetType().Name : "link: " + labels + (inner.IsEnabled ? "" : " (disabled)") });
+                    }
                     continue;
                 }
                 var text = Describe(element);
@@ -321,7 +334,11 @@ namespace AndroidHost
                 case CheckBox check: return "checkbox: " + (check.IsChecked ? "[x]" : "[ ]") + disabled;
                 case Slider slider: return "slider: " + slider.Value + " of " + slider.Maximum + disabled;
                 case WebView web:
-                    return "web: " + (web.Source is UrlWebViewSource url ? url.Url : System.Text.RegularExpressions.Regex.Replace((web.Source as HtmlWebViewSource)?.Html ?? "", "<[^>]*>|\\s+", " ").Trim());
+                    var html = (web.Source as HtmlWebViewSource)?.Html ?? "";
+                    var shown = System.Text.RegularExpressions.Regex.Replace(html, "<[^>]*>|\\s+", " ").Trim();
+                    // A page of only an embedded player shows the address it plays.
+                    if (shown == "") shown = System.Text.RegularExpressions.Regex.Match(html, "src=\"([^\"]*)\"").Groups[1].Value;
+                    return "web: " + (web.Source is UrlWebViewSource url ? url.Url : shown);
                 case Image image when Tappable(image) || Platform.GetRenderer(image) != null:
                     return "image: " + ((image.Source as FileImageSource)?.File ?? "") + disabled;
             }
