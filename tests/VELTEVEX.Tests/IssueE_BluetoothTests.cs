@@ -63,11 +63,7 @@ namespace VELTEVEX.Tests
                 ScanForMachine(phone);
                 phone.WaitFor("row: PT Hour Meter 4021");
                 // The row's button is the machine: tapping it runs the page's command with the row's item.
-                phone.Run(() =>
-                {
-                    var viewModel = (BleConnectionViewModel)phone.CurrentPage.BindingContext;
-                    viewModel.ConnectionButtonCommand.Execute(viewModel.DeviceList.Single());
-                });
+                phone.Do("tap link: PT Hour Meter 4021");
                 phone.WaitFor("Starting Hours");
                 Assert.IsType<OffsetHoursPage>(phone.CurrentPage);
                 phone.Do("tap plus.png");

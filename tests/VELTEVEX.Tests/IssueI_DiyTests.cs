@@ -54,6 +54,8 @@ namespace VELTEVEX.Tests
                     "Step 2 | Place a pan under the drain plug and remove the plug. | https://equipment-assets.example/equipment/Images/steps/oilchange_2.png",
                     "Step 3 | Refit the plug and fill with fresh oil to the full mark on the dipstick. | https://equipment-assets.example/equipment/Images/steps/oilchange_3.png"
                 }, steps);
+                // The host shows the card in view and pages through them.
+                Assert.Contains("label: Step 2", phone.Do("swipe left"));
 
                 // Videos: one row each, its player on the embed address.
                 Assert.Equal(new[] { "Changing the oil" }, Rows(phone.Do("tap Video")));
@@ -64,8 +66,7 @@ namespace VELTEVEX.Tests
                 // Parts: id, description and price with its mark, then add to cart and the cart.
                 Assert.Equal(new[] { "OIL-0532 | SAE 30 engine oil, 0.6 l | Price | 6.99* | Add to Cart", "FLT-1120 | Oil filter | Price | 9.49* | Add to Cart" }, Rows(phone.Do("tap Parts List")));
                 var button = OnPage<AddToCartButton>(phone).First(b => b.SelectedPart.Id == "FLT-1120");
-                phone.Run(() => button.Command.Execute(button.CommandParameter));
-                phone.WaitIdle();
+                phone.Do("tap 17");
                 // The page's hidden cart view (shown only while it loads).
                 var cart = phone.Run(() => (PartsShoppingCartWebView)typeof(DiyPage).GetField("wbPartsShoppingCart", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(phone.CurrentPage));
                 Assert.Equal("https://shop.example.com/cart/add", phone.Run(() => ((UrlWebViewSource)cart.Source).Url));
@@ -87,8 +88,7 @@ namespace VELTEVEX.Tests
             using (var phone = OpenOilChangeDiy())
             {
                 phone.Do("tap Video");
-                var video = OnPage<DiyVideoWebView>(phone).Single(v => v.DisplayInList);
-                phone.Run(() => video.GestureRecognizers.OfType<TapGestureRecognizer>().Single().Command.Execute(null));
+                phone.Do("tap web: https://equipment-files.example/videos/embed/oil-change");
 
                 var screen = phone.Screen();
                 Assert.IsType<YouTubeVideoPage>(phone.CurrentPage);
