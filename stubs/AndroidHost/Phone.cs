@@ -190,6 +190,7 @@ namespace AndroidHost
             switch (verb)
             {
                 case "tap": return Tap(Find(rest));
+                case "go": return Go(Find(words[0]).Element as WebView, words.Length > 1 ? words[1] : "");
                 case "type":
                     var input = Find(words[0]).Element as InputView;
                     if (input == null) return "not a text field";
@@ -224,6 +225,18 @@ namespace AndroidHost
                     return null;
             }
             return "commands: tap N|text, type N text, pick N item, slide N, swipe left|right, back, menu, answer text, quit";
+        }
+
+        /// <summary>The web view's page navigates to the address (a link or the page's script would): Navigating, then Navigated unless cancelled.</summary>
+        static string Go(WebView web, string url)
+        {
+            if (web == null) return "not a web view";
+            var source = new UrlWebViewSource { Url = url };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (navigating.Cancel) return null;
+            ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+            return null;
         }
 
         string Back(AlertDialog dialog)

@@ -102,7 +102,10 @@ namespace VELTEVEX.Tests
                 Assert.Contains("web: https://www.example.com/product-registration?source=app&firstName=bob&lastName=Stone&zipCode=44101&phone=555-123-4567"
                                 + "&email=bob%40example.com&modelNumber=PT21-4150&serialNumber=PT21000101&datePurchased=03%2F05%2F21\n", screen);
 
-                phone.Do("tap product-registration");
+                // The site's own pages pass; its page script's done address registers.
+                phone.Do("go product-registration https://www.example.com/product-registration/step-2");
+                Assert.IsNotType<EquipmentDashboardPage>(phone.CurrentPage);
+                phone.Do("go product-registration veltevex-app://registration-complete");
                 Assert.IsType<EquipmentDashboardPage>(phone.CurrentPage);
                 var stored = phone.Run(() => Resolver.Resolve<IMyEquipmentStore>().GetItemAsync(machine.Id)).GetAwaiter().GetResult();
                 Assert.True(stored.IsRegistered);

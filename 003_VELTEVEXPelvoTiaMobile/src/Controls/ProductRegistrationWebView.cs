@@ -5,13 +5,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 {
     /// <summary>
     /// The registration site in a web view. After each page loads it runs the page script
-    /// (JavascriptToRunOnLoad); when the site reports the registration done, the view sends
+    /// (JavascriptToRunOnLoad); the script reports the registration done by navigating to
+    /// REGISTRATION_DONE_URL, which the view cancels and answers with
     /// "Record Registration and Return to Dashboard".
-    /// Stand-in: the site cannot be reached here, so a tap on the view stands for the user
-    /// submitting the site's form, which the page script reports as done.
     /// </summary>
     public class ProductRegistrationWebView : WebView
     {
+        public const string REGISTRATION_DONE_URL = "veltevex-app://registration-complete";
+
         private string _productRegistrationPageUrl;
 
         public string JavascriptToRunOnLoad { get; set; }
@@ -28,20 +29,17 @@ namespace VELTEVEX.PelvoTia.Mobile.Controls
 
         public ProductRegistrationWebView()
         {
+            Navigating += (sender, e) =>
+            {
+                if (e.Url == null || !e.Url.StartsWith(REGISTRATION_DONE_URL)) return;
+                e.Cancel = true;
+                MessagingCenter.Send(this, Messaging.RECORD_REGISTRATION_RETURN_TO_DASHBOARD);
+            };
             Navigated += (sender, e) =>
             {
                 if (!string.IsNullOrEmpty(JavascriptToRunOnLoad))
                     Eval(JavascriptToRunOnLoad);
             };
-            GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(RegistrationCompleted) });
-        }
-
-        /// <summary>
-        /// What the site's page script calls once the registration is done.
-        /// </summary>
-        public void RegistrationCompleted()
-        {
-            MessagingCenter.Send(this, Messaging.RECORD_REGISTRATION_RETURN_TO_DASHBOARD);
         }
     }
 }
