@@ -58,7 +58,8 @@ namespace VELTEVEX.Tests
         public async Task ConnectingASimulatedMachineStoresTheHoursItsBytesCarry()
         {
             InRange(37.5);
-            using (var phone = SignedInPhone.Start())
+            string data = SignedInPhone.NewFolder(), backend = SignedInPhone.NewFolder();
+            using (var phone = SignedInPhone.Start("alice", data, backend))
             {
                 ScanForMachine(phone);
                 phone.WaitFor("row: PT Hour Meter 4021");
@@ -82,16 +83,20 @@ namespace VELTEVEX.Tests
                 Assert.Equal(37.5, machine.HoursRun);
                 Assert.Equal(2, machine.BaseHours);
 
-                // Connected, the machine's hour meter is read again.
-                InRange(41.25);
-                double? sent = null;
-                var connectionManager = phone.Run(() => Resolver.Resolve<IConnectionManager>());
-                phone.Run(() => MessagingCenter.Subscribe<IConnectionManager, double>(this, "Active Hour Changed", (s, hours) => sent = hours));
-                await connectionManager.Connect();
+                Assert.Empty(phone.Errors);
+            }
 
-                Assert.True(connectionManager.ActiveEquipmentConnected);
+            // After a restart the dashboard connects the machine and shows the hours its meter reads now.
+            InRange(41.25);
+            using (var phone = Phone.StartApp(data, backend))
+            {
+                double? Shown() => phone.Run(() => (phone.CurrentPage?.BindingContext as EquipmentDashboardViewModel)?.ActiveHourCount);
+                for (var end = DateTime.UtcNow.AddSeconds(20); Shown() != 43.25 && DateTime.UtcNow < end;)
+                    await Task.Delay(100);
+                Assert.Equal(43.25, Shown());
+                Assert.True(phone.Run(() => Resolver.Resolve<IConnectionManager>()).ActiveEquipmentConnected);
+                var store = phone.Run(() => Resolver.Resolve<IMyEquipmentStore>());
                 Assert.Equal(41.25, (await store.GetItemsAsync()).Single().HoursRun);
-                Assert.Equal(43.25, sent);
                 Assert.Empty(phone.Errors);
             }
         }

@@ -22,6 +22,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
         private readonly IActiveEquipmentHelper _activeEquipmentHelper;
         private readonly IMaintenanceAlertService _maintenanceAlertService;
         private readonly IMyEquipmentStore _myEquipmentStore;
+        private readonly IConnectionManager _connectionManager;
 
         private VELTEVEX.Connect.Mobile.Models.MyEquipment _activeMyEquipment;
         private string _equipmentImage;
@@ -32,8 +33,9 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
         private MyMaintenanceRecords _selectedMaintenanceRecord;
         private List<MyMaintenanceRecords> _items = new List<MyMaintenanceRecords>();
 
-        public EquipmentDashboardViewModel(IActiveEquipmentHelper activeEquipmentHelper, IMaintenanceAlertService maintenanceAlertService, IMyEquipmentStore myEquipmentStore)
+        public EquipmentDashboardViewModel(IActiveEquipmentHelper activeEquipmentHelper, IMaintenanceAlertService maintenanceAlertService, IMyEquipmentStore myEquipmentStore, IConnectionManager connectionManager)
         {
+            _connectionManager = connectionManager;
             _activeEquipmentHelper = activeEquipmentHelper;
             _maintenanceAlertService = maintenanceAlertService;
             _myEquipmentStore = myEquipmentStore;
@@ -107,6 +109,9 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             TimeOrBleImage = (string)Application.Current.Resources[equipment.HasConnected ? "bluetoothIcon" : "plusIcon"];
             _items = await _maintenanceAlertService.GetMaintenanceRecordList(equipment);
             ShowHours(equipment.TotalHoursRun);
+            // A Bluetooth machine not yet connected (as after a restart) is connected to read its hours.
+            if (equipment.HasConnected && !_connectionManager.ActiveEquipmentConnected)
+                await _connectionManager.Connect();
         }
 
         /// <summary>Sets the hours and each item's countdown; the list is set anew so its rows show the new countdowns.</summary>
