@@ -71,6 +71,30 @@ namespace VELTEVEX.Tests
         }
 
         [Fact]
+        public void TheMachineChosenInMyEquipmentStaysActiveAfterARestart()
+        {
+            string data = SignedInPhone.NewFolder(), backend = SignedInPhone.NewFolder(), front;
+            using (var phone = SignedInPhone.Start("alice", data, backend))
+            {
+                AddMachine(phone, "PT21000101", "Front lawn", "3");
+                phone.Do("menu");
+                phone.Do("tap Manage Equipment");
+                AddMachine(phone, "SP22000201", "Back yard", "3");
+                phone.Do("menu");
+                phone.Do("tap Manage Equipment");
+                phone.Do("tap Front lawn");
+                front = Machines(phone).Single(m => m.Nickname == "Front lawn").Id;
+                Assert.Equal(front, Settings.ActiveEquipmentId);
+            }
+            using (var phone = Phone.StartApp(data, backend))
+            {
+                Assert.Contains("link: Front lawn", phone.WaitFor("Hours Run"));
+                Assert.Equal(front, Settings.ActiveEquipmentId);
+                Assert.Empty(phone.Errors);
+            }
+        }
+
+        [Fact]
         public void AnUnknownSerialShowsTheErrorAndCreatesNothing()
         {
             using (var phone = SignedInPhone.Start())

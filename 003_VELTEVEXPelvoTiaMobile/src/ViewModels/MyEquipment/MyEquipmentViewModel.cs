@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -50,6 +51,9 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             if (equipment == null)
                 return;
 
+            // The most recently updated machine is the active one at the next start.
+            equipment.UpdatedAt = DateTimeOffset.Now;
+            await _myEquipmentStore.UpdateAsync(equipment);
             await _activeEquipmentHelper.Set(equipment.Id);
             NavigationService.NavigateMenu(MenuType.Dashboard);
         }
