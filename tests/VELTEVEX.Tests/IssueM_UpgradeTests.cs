@@ -81,6 +81,8 @@ namespace VELTEVEX.Tests
                 Assert.IsType<EquipmentDashboardPage>(phone.CurrentPage);
                 var machine = TheMachine(phone);
                 Assert.Equal(new object[] { "eq-pt21", "PT21000101", "Back yard", true }, new object[] { machine.EquipmentId, machine.SerialNumber, machine.Nickname, machine.Imported });
+                // The 50 hours entered are the machine's total, the legacy 42 among them.
+                Assert.Equal(50, machine.TotalHoursRun);
                 var records = phone.Run(() => Resolver.Resolve<IMyMaintenanceRecordsStore>().GetItemsAsync()).GetAwaiter().GetResult()
                     .Where(r => r.MyEquipmentId == machine.Id).ToDictionary(r => r.Description);
                 Assert.Equal("eq-pt21-oilchange", records["Oil Change"].MaintenanceTypeId);

@@ -53,7 +53,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             _equipment.Id = Guid.NewGuid().ToString();
             _equipment.CreatedAt = DateTimeOffset.Now;
             _equipment.UpdatedAt = DateTimeOffset.Now;
-            _equipment.BaseHours = hours;
+            // The hours entered are the machine's total; hours it brings (the legacy app's) are kept in HoursRun.
+            _equipment.BaseHours = hours - _equipment.HoursRun;
 
             await _myEquipmentStore.InsertAsync(_equipment);
             await _activeEquipmentHelper.Set(_equipment.Id);
