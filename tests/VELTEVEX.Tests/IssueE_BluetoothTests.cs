@@ -41,7 +41,7 @@ namespace VELTEVEX.Tests
         }
 
         /// <summary>From My Equipment: setup by serial number, "Yes" to the Bluetooth kit, Connect on the checklist.</summary>
-        static void ScanForMachine(Phone phone)
+        internal static void ScanForMachine(Phone phone)
         {
             phone.Do("tap Add Equipment");
             phone.WaitFor("entry: (Serial number)");

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using AndroidHost;
+using Badge.Plugin;
 using SQLitePCL;
 using VELTEVEX.Connect.Mobile.Helpers;
 using VELTEVEX.Connect.Mobile.Models;
@@ -79,6 +80,9 @@ namespace VELTEVEX.Tests
 
                 CarryOver(phone, "Import Records");
                 Assert.IsType<EquipmentDashboardPage>(phone.CurrentPage);
+                // The alerts count the imported records at once: at 50 hours only the air filter is due.
+                phone.WaitFor("Your air filter is due");
+                Assert.Equal(1, CrossBadge.Current.Count);
                 var machine = TheMachine(phone);
                 Assert.Equal(new object[] { "eq-pt21", "PT21000101", "Back yard", true }, new object[] { machine.EquipmentId, machine.SerialNumber, machine.Nickname, machine.Imported });
                 // The 50 hours entered are the machine's total, the legacy 42 among them.

@@ -29,13 +29,13 @@ namespace VELTEVEX.Connect.Mobile.Models
         [JsonIgnore]
         public MyEquipment MyEquipment { get; set; }
 
+        [JsonIgnore]
+        public string InnerImagePath => MaintenanceType?.MaintenanceNameKey?.ToLowerInvariant() + ".png";
+
         /// <summary>
         /// The machine hour at which this maintenance is next due: the break-in interval after a
         /// record at 0 hours (when the type has one), else the hours interval.
         /// </summary>
-        [JsonIgnore]
-        public string InnerImagePath => MaintenanceType?.MaintenanceNameKey?.ToLowerInvariant() + ".png";
-
         [JsonIgnore]
         public double HourToFireMaintenance =>
             HoursRecorded + (HoursRecorded == 0 && MaintenanceType?.BreakInInterval != 0

@@ -17,7 +17,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
     /// <summary>
     /// The Bluetooth connection to the active machine. A scan sends each machine it finds as
     /// "EQUIPMENT_DISCOVERED" and keeps its readings up to date; the connected machine's hours are
-    /// stored and sent as "Active Hour Changed". Until a scan or connection has started, stopping
+    /// stored and sent as "Active Hour Changed", its battery voltage as "Active Voltage Changed". Until a scan or connection has started, stopping
     /// and disconnecting have nothing to do.
     /// </summary>
     public class ConnectionManager : IConnectionManager
@@ -49,7 +49,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
 
         /// <summary>
         /// Connects to the active machine's Bluetooth module, if it has one in range, and reads its
-        /// hours.
+        /// hours and voltage.
         /// </summary>
         public async Task Connect()
         {
@@ -66,13 +66,12 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                 {
                     foreach (var characteristic in await service.GetCharacteristicsAsync())
                     {
-                        double? hours;
-                        BleDataParser.ParseHours(await characteristic.ReadAsync(), out hours);
+                        double? hours, voltage;
+                        BleDataParser.ParseData(await characteristic.ReadAsync(), out hours, out voltage);
                         if (hours.HasValue)
-                        {
                             await UpdateActiveHours(equipment, hours.Value);
-                            return;
-                        }
+                        if (voltage.HasValue)
+                            MessagingCenter.Send<IConnectionManager, double>(this, "Active Voltage Changed", voltage.Value);
                     }
                 }
             }

@@ -120,13 +120,13 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
                 Equipment.CreatedAt = DateTimeOffset.Now;
                 Equipment.UpdatedAt = DateTimeOffset.Now;
                 await _myEquipmentStore.InsertAsync(Equipment);
-                // Making it active connects it (ConnectionManager hears "Active Equipment Changed").
-                await _activeEquipmentHelper.Set(Equipment.Id);
                 if (Settings.LegacyUpgradeInProgress)
                 {
                     if (!Settings.LegacyUpgradeImportMaintenanceRecords || await _upgradeService.ImportLegacyMaintenanceRecords(Equipment))
                         await _upgradeService.Complete();
                 }
+                // Making it active once its records are in connects it (ConnectionManager hears "Active Equipment Changed").
+                await _activeEquipmentHelper.Set(Equipment.Id);
                 Finish("BleConn_Created");
             }
         }

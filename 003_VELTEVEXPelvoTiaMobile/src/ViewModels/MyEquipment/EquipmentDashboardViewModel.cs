@@ -93,11 +93,12 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 
         public ICommand MaintenanceItemSelectedCommand { get; }
 
-        /// <summary>Loads the active machine and its items, and listens for its hours while the page shows.</summary>
+        /// <summary>Loads the active machine and its items, and listens for its hours and voltage while the page shows.</summary>
         public async Task Initialize()
         {
-            MessagingCenter.Unsubscribe<IConnectionManager, double>(this, "Active Hour Changed");
+            await UnregisterEvents();
             MessagingCenter.Subscribe<IConnectionManager, double>(this, "Active Hour Changed", (sender, hours) => Device.BeginInvokeOnMainThread(() => ShowHours(hours)));
+            MessagingCenter.Subscribe<IConnectionManager, double>(this, "Active Voltage Changed", (sender, voltage) => Device.BeginInvokeOnMainThread(() => CurrentVoltage = voltage));
 
             var equipment = await _activeEquipmentHelper.GetActiveEquipmentAsync();
             if (equipment?.Id == null)
@@ -109,8 +110,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             TimeOrBleImage = (string)Application.Current.Resources[equipment.HasConnected ? "bluetoothIcon" : "plusIcon"];
             _items = await _maintenanceAlertService.GetMaintenanceRecordList(equipment);
             ShowHours(equipment.TotalHoursRun);
-            // A Bluetooth machine not yet connected (as after a restart) is connected to read its hours.
-            if (equipment.HasConnected && !_connectionManager.ActiveEquipmentConnected)
+            // A Bluetooth machine is (re)connected each time the page shows, to read its hours and voltage now.
+            if (equipment.HasConnected)
                 await _connectionManager.Connect();
         }
 
@@ -136,6 +137,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
         public Task UnregisterEvents()
         {
             MessagingCenter.Unsubscribe<IConnectionManager, double>(this, "Active Hour Changed");
+            MessagingCenter.Unsubscribe<IConnectionManager, double>(this, "Active Voltage Changed");
             return Task.CompletedTask;
         }
 

@@ -57,7 +57,6 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             _equipment.BaseHours = hours - _equipment.HoursRun;
 
             await _myEquipmentStore.InsertAsync(_equipment);
-            await _activeEquipmentHelper.Set(_equipment.Id);
 
             if (Settings.LegacyUpgradeInProgress)
             {
@@ -65,6 +64,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
                 if (!Settings.LegacyUpgradeImportMaintenanceRecords || await _upgradeService.ImportLegacyMaintenanceRecords(_equipment))
                     await _upgradeService.Complete();
             }
+            // Made active once its records are in, so its alerts count them.
+            await _activeEquipmentHelper.Set(_equipment.Id);
 
             MessagingCenter.Send(this, "Active Hour Changed Manual", _equipment.TotalHoursRun);
             NavigationService.RefreshNav();
