@@ -17,8 +17,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
     /// <summary>
     /// The Bluetooth connection to the active machine. A scan sends each machine it finds as
     /// "EQUIPMENT_DISCOVERED" and keeps its readings up to date; the connected machine's hours are
-    /// stored and sent as "Active Hour Changed", its battery voltage as "Active Voltage Changed". Until a scan or connection has started, stopping
-    /// and disconnecting have nothing to do.
+    /// stored and sent as "Active Hour Changed", its battery voltage as "Active Voltage Changed".
+    /// Until a scan or connection has started, stopping and disconnecting have nothing to do.
     /// </summary>
     public class ConnectionManager : IConnectionManager
     {
