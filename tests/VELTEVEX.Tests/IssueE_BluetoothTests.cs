@@ -35,9 +35,13 @@ namespace VELTEVEX.Tests
             CrossBluetoothLE.Current.Adapter.ScanTimeout = 10000;
         }
 
-        void InRange(double hours)
+        void InRange(double hours) => InRange(_devices, hours, 12.6);
+
+        /// <summary>Writes the Bluetooth machines' file: the one simulated machine in range, with these readings.</summary>
+        internal static void InRange(string file, double hours, double voltage)
         {
-            File.WriteAllText(_devices, "[{\"name\":\"PT Hour Meter 4021\",\"id\":\"" + DeviceId + "\",\"rssi\":-58,\"hours\":" + hours.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"voltage\":12.6}]");
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            File.WriteAllText(file, "[{\"name\":\"PT Hour Meter 4021\",\"id\":\"" + DeviceId + "\",\"rssi\":-58,\"hours\":" + hours.ToString(culture) + ",\"voltage\":" + voltage.ToString(culture) + "}]");
         }
 
         /// <summary>From My Equipment: setup by serial number, "Yes" to the Bluetooth kit, Connect on the checklist.</summary>

@@ -20,15 +20,10 @@ namespace VELTEVEX.Tests
             HostSettings.BleDevicesFile = null;
         }
 
-        void InRange(string hours, string voltage)
-        {
-            File.WriteAllText(_devices, "[{\"name\":\"PT Hour Meter 4021\",\"id\":\"3f2a6c1e-8b47-4d2a-9e51-0c7d1b2a4e01\",\"rssi\":-58,\"hours\":" + hours + ",\"voltage\":" + voltage + "}]");
-        }
-
         [Fact]
         public void NewReadingsOfTheConnectedMachineReachTheDashboardAndItsAlerts()
         {
-            InRange("37.5", "12.6");
+            IssueE_BluetoothTests.InRange(_devices, 37.5, 12.6);
             using (var phone = SignedInPhone.Start())
             {
                 IssueE_BluetoothTests.ScanForMachine(phone);
@@ -46,7 +41,7 @@ namespace VELTEVEX.Tests
                 Assert.Contains("row: OIL CHANGE | 050 | . | 0 | hrs | 50.0 hrs", phone.Do("back"));
 
                 // The machine runs on while the app shows another page.
-                InRange("90", "11.9");
+                IssueE_BluetoothTests.InRange(_devices, 90, 11.9);
                 phone.Do("tap Front lawn");
                 phone.WaitFor("Delete Equipment");
                 phone.Do("back");
