@@ -84,6 +84,21 @@ namespace VELTEVEX.Tests
         }
 
         [Fact]
+        public async Task SyncAllReportsAStoreThatThrowsAndALanguageWithNoRowsIsEmpty()
+        {
+            var phone = await Phone.StartAsync(_root, "phone1", "alice");
+            Assert.Empty(await phone.Container.Resolve<ILocalizedResourcesStore>().GetResourcesByLanguageCode("de"));
+
+            var mine = await phone.AddEquipmentAsync("Front lawn", hoursRecorded: 5);
+            var picture = Path.Combine(phone.DataFolder, "camera.jpg");
+            File.WriteAllBytes(picture, new byte[] { 1 });
+            await phone.MyEquipment.AddFileAsync(mine, picture);
+            File.Delete(await FileHelper.GetLocalFilePathAsync(mine.Id, "camera.jpg"));
+
+            Assert.False(await phone.StoreManager.SyncAllAsync(true));
+        }
+
+        [Fact]
         public async Task NextPullFetchesOnlyRowsChangedSinceTheLastPull()
         {
             var phone1 = await Phone.StartAsync(_root, "phone1", "alice");

@@ -121,10 +121,10 @@ namespace VELTEVEX.Connect.Mobile.Stores
             catch (Exception ex)
             {
                 _logger.Report(ex, string.Format("ERROR in {0}", "SyncAllAsync"), Severity.Warning);
+                returnValue.Add(false);
             }
-            // True only if every store reported success; an exception is logged and yields the
-            // results gathered so far, so a throw on the first store gives an empty list and
-            // returns true.
+            // True only if every store reported success; an exception is logged and counts as a
+            // failed store.
             return returnValue.All(x => x);
         }
         public async Task InitializeAsync()
@@ -167,6 +167,10 @@ namespace VELTEVEX.Connect.Mobile.Stores
                 await _authenticator.LoadCachedTokenAsync().ConfigureAwait(false);
 
                 IsInitialized = true;
+
+                // Started once, by the call that initialized, and not awaited, so the caller goes
+                // on while the loop runs; a failed initialization is retried by the next store call.
+                if (_cts == null) Task.Run(StartBackgroundSync);
             }
             catch (Exception ex)
             {
@@ -176,11 +180,6 @@ namespace VELTEVEX.Connect.Mobile.Stores
             {
                 InitializingSemaphore.Release();
             }
-
-            // Started after the semaphore is released and not awaited, so the caller goes on while
-            // the loop runs; only one loop runs. It also starts when initialization failed, in
-            // which case each pass retries InitializeAsync through SyncAllAsync.
-            if (_cts == null) Task.Run(StartBackgroundSync);
         }
 
         private async Task BackgroundSync(CancellationToken ct)
@@ -198,10 +197,10 @@ namespace VELTEVEX.Connect.Mobile.Stores
         {
             // A new source replaces any existing one, so only the latest loop can be stopped
             // through EndBackgroundSync.
-            _cts = new CancellationTokenSource();
+            var cts = _cts = new CancellationTokenSource();
             try
             {
-                await BackgroundSync(_cts.Token).ConfigureAwait(false);
+                await BackgroundSync(cts.Token).ConfigureAwait(false);
             }
             catch (OperationCanceledException)
             {
@@ -214,8 +213,8 @@ namespace VELTEVEX.Connect.Mobile.Stores
             finally
             {
                 // Cleared when the loop ends so EndBackgroundSync reports that there is nothing to
-                // cancel.
-                _cts = null;
+                // cancel, unless a newer loop has replaced it.
+                if (_cts == cts) _cts = null;
             }
         }
 

@@ -49,9 +49,10 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
 			// Ensure all local resources are up to date.
 			await PullLatestAsync(false);
 
-			// If no language matches the code, language is null and the next line throws when
-			// reading Id.
+			// If no language matches the code there are no rows for it.
 			var language = await _appLanguageStore.GetLanguageByLanguageCode(twoLetterLanguageCode);
+			if (language == null)
+				return Enumerable.Empty<LocalizedResources>();
 
 			// Only rows linked to that language's Id are returned; an empty result means nothing
 			// was synced for it.
