@@ -31,7 +31,7 @@ namespace VELTEVEX.Tests
         }
 
         /// <summary>From My Equipment: setup by serial number, "No" to the Bluetooth kit, the hours by hand.</summary>
-        static void AddMachine(Phone phone, string serialNumber, string nickname, string hours)
+        internal static void AddMachine(Phone phone, string serialNumber, string nickname, string hours)
         {
             phone.Do("tap Add Equipment");
             phone.WaitFor("entry: (Serial number)");

@@ -1,6 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using AndroidHost;
+using VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters;
 using VELTEVEX.PelvoTia.Mobile.Views.ServiceCenters;
 using Xunit;
 
@@ -68,6 +71,28 @@ namespace VELTEVEX.Tests
                 var map = phone.Do("tap MAP VIEW");
                 Assert.Contains("pin: Parma Small Engine & Repair", map);
                 Assert.DoesNotContain("pin: Westshore", map);
+            }
+        }
+
+        [Fact]
+        public void OnAPhoneWithADecimalCommaThePinsStandAtTheCentres()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var phone = StartApp())
+                {
+                    Search(phone, "10", "44101");
+                    var pins = phone.Run(() => ((ServiceCentersViewModel)phone.CurrentPage.BindingContext).ServiceCenterPins.ToList());
+                    var lakeside = pins.Single(p => p.ServiceCenter.Name == "Lakeside Mower Service").MapPin.Position;
+                    Assert.Equal((41.5034, -81.6780), (lakeside.Latitude, lakeside.Longitude));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
         }
 

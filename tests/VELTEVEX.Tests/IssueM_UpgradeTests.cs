@@ -123,6 +123,35 @@ namespace VELTEVEX.Tests
         }
 
         [Fact]
+        public void AnUpgradeThatCannotBeCarriedOutStaysPending()
+        {
+            // A legacy model the backend does not know: the upgrade page sends the user home, and a
+            // machine added after that is no upgrade.
+            var unknownModel = SignedInPhone.NewFolder();
+            File.WriteAllText(Path.Combine(unknownModel, "settings.json"), "{ \"deviceModel\": 9, \"deviceNick\": \"Back yard\", \"deviceSerial\": \"PT21000101\" }");
+            using (var phone = SignedInPhone.Start("gus", unknownModel))
+            {
+                phone.WaitFor("[Home]");
+                phone.Do("answer Home");
+                phone.Do("menu");
+                phone.Do("tap Manage Equipment");
+                IssueD_MyEquipmentTests.AddMachine(phone, "PT21000102", "Shed", "20");
+                Assert.True(phone.Run(() => Resolver.Resolve<IUpgradeService>().CheckUpgradeStatus()));
+            }
+
+            // The old app's database cannot be read: the machine is added without records and the
+            // upgrade is offered again.
+            var noDatabase = LegacyDataFolder();
+            File.Delete(Path.Combine(noDatabase, "maintenance.db"));
+            using (var phone = SignedInPhone.Start("hal", noDatabase))
+            {
+                CarryOver(phone, "Import Records");
+                phone.WaitFor("Equipment added.");
+                Assert.True(phone.Run(() => Resolver.Resolve<IUpgradeService>().CheckUpgradeStatus()));
+            }
+        }
+
+        [Fact]
         public void WithoutLegacyDataNoUpgradeIsOffered()
         {
             var data = SignedInPhone.NewFolder();

@@ -40,8 +40,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Security
                 LoginResult ar = await AzureB2CLoginAsync();
                 if (ar?.IsAuthenticated == true)
                 {
-                    // MobileServiceLoginAsync also sends "Logged In", so subscribers receive that
-                    // message twice on each successful login.
+                    // "Logged In" is sent once the token is cached.
                     MobileServiceUser user = await MobileServiceLoginAsync(ar);
                     await CacheToken(user);
 
@@ -122,7 +121,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Security
             payload["accepted_tou"] = Settings.AcceptedTOU ?? DateTime.Now;
 
             var user = await _mobileServiceClient.LoginAsync("veltevex", payload);
-            MessagingCenter.Send<IAuthenticator>(this, "Logged In");
             return user;
         }
 

@@ -134,6 +134,11 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
             var other = obj as IConnectedEquipmentData;
             return other != null && Equals(other);
         }
+
+        public override int GetHashCode()
+        {
+            return DeviceId.GetHashCode();
+        }
         #endregion
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
         {
             var maintenanceTypeList = (await _maintenanceTypeStore
                             .GetMaintenanceTypeByEquipmentId(equipment.EquipmentId))
-                            ?.Where(x => !x.Custom).ToList();
+                            ?.Where(x => !x.Custom).ToList() ?? new List<MaintenanceType>();
 
             // Retrieve Most Recent Adjusted Maintenance Records
             // GroupBy Names
@@ -83,7 +83,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                 // ReSharper disable once PossibleMultipleEnumeration
                 .Select(x => x.MaxBy(y => y.HoursRecorded))
                 .Where(x => !x.MaintenanceType.Custom && !x.MaintenanceType.MaintenanceNameKey.Equals("Maint_Battery"))
-                .ToList();
+                .ToList() ?? new List<MyMaintenanceRecords>();
 
             // The newest record for each maintenance type is its adjusted state. Removing those
             // types from the list leaves only the types that have never been adjusted.
@@ -128,8 +128,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                 }
             }
 
-            // Records are returned in the order given by ItemOrder. An empty list is returned when
-            // there were no records to start from.
+            // Records are returned in the order given by ItemOrder.
             return adjustedMaintRecords?.OrderBy(x => x.MaintenanceType.ItemOrder).ToList() ?? new List<MyMaintenanceRecords>();
         }
 

@@ -100,6 +100,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
             // A null myEquipment throws here.
             NewEquipmentMaintenanceTypes = (await _maintenanceTypeStore.GetMaintenanceTypeByEquipmentId(myEquipment.EquipmentId)).ToList();
             var legacyMaintenanceItems = GrabLegacyMaintenanceItems();
+            if (legacyMaintenanceItems == null)
+                return false;
           
             foreach (var legacyItem in legacyMaintenanceItems)
             {
@@ -188,9 +190,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
         private List<MaintenanceItem> GrabLegacyMaintenanceItems()
         {
             var items = new ObservableCollection<MaintenanceItem>();
-            // Any failure while opening or reading the legacy database is swallowed. The method
-            // then returns only the rows read so far, or an empty list, so the import simply
-            // inserts nothing.
+            // Any failure while opening or reading the legacy database gives null, so the import
+            // reports failure and the upgrade stays pending.
             try
             {
                 // The legacy database is opened read-only, so the import never changes the old
@@ -217,7 +218,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
             }
             catch
             {
-
+                return null;
             }
             return items.ToList();
         }

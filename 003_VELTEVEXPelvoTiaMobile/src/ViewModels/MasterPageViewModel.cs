@@ -247,10 +247,11 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
             equipment.IsRegistered = true;
             Settings.ActiveEquipmentRegistered = true;
             equipment.ProductRegisteredDate = DateTimeOffset.Now;
-            UpdateEquipment(equipment);
+            await UpdateEquipment(equipment);
             // The registered menu is assigned directly, without rereading the active equipment
             // helper.
             NavItems = _authNavWithRegisteredEquipment; //Updates Nav afterwards 
+            NavListItemHeightRequest = NavItems.Count * 45;
             _navigationService.NavigateMenu(MenuType.Dashboard);
         }
 

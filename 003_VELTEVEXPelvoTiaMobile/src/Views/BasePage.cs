@@ -14,8 +14,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Views
         public bool OverrideBackButton { get; set; } = false;
         protected IAnalyticsTracker AnalyticsTracker { get; private set; }
 
-        private TimeSpan _timeDeviceLastRead;
-        private TimeSpan _timeDevicesDiscovered;
+        private DateTime _timeDeviceLastRead;
+        private DateTime _timeDevicesDiscovered;
 
         private readonly INavigationService _navigationService;
         private readonly IAuthenticator _authenticator;
@@ -60,9 +60,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views
 
         void DeviceDiscovered_Handler(object s, EventArgs e)
         {
-            // TimeOfDay wraps at midnight, so across it the difference goes negative and the icon
-            // is not turned red.
-            _timeDevicesDiscovered = DateTime.Now.TimeOfDay;
+            _timeDevicesDiscovered = DateTime.Now;
             // Example: last read at 10:00:00 and discovery at 10:00:06 gives 6 seconds, which
             // turns the icon red.
             if ((_timeDevicesDiscovered - _timeDeviceLastRead).TotalSeconds > 5)
@@ -74,7 +72,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views
         void BleIconOn(object sender, EventArgs e)
         {
 
-            _timeDeviceLastRead = DateTime.Now.TimeOfDay;
+            _timeDeviceLastRead = DateTime.Now;
 
             // Toolbar changes are marshalled to the UI thread because the Bluetooth events may be
             // raised on another thread.

@@ -90,8 +90,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
             _myMaintenanceRecordsStore = myMaintenanceRecordsStore;
             RecordErrorText = string.Empty;
 
-            // The async lambdas return void to Command, so exceptions from DeleteRecord or
-            // UpdateRecord are not observed by the caller.
+            // The async lambdas return void to Command; DeleteRecord and UpdateRecord catch a
+            // failing store call themselves.
             DeleteRecordCommand = new Command(async () => await DeleteRecord());
             UpdateRecordCommand = new Command(async () => await UpdateRecord());
         }
@@ -130,10 +130,21 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
             }
 
             ShowLoadingDialog();
-            // As with saving, a failing RemoveAsync leaves the loading dialog shown and the
-            // buttons disabled.
-            await DeleteCustomMaintenance(_currentRecord);
-            HideLoadingDialog();
+            // As with saving, a failing RemoveAsync hides the loading dialog and gives the buttons
+            // back, and the screen stays.
+            try
+            {
+                await DeleteCustomMaintenance(_currentRecord);
+            }
+            catch (Exception)
+            {
+                EnableButtons();
+                return;
+            }
+            finally
+            {
+                HideLoadingDialog();
+            }
 
             DisplayToast(Plugin.Toasts.ToastNotificationType.Success, Globalization.Translate("Common_Success"), Globalization.Translate("EditMaintRec_RecDeleted"));
 
@@ -163,10 +174,20 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
             _currentRecord.Description = RecordText;
 
             ShowLoadingDialog();
-            // If UpdateAsync throws, the loading dialog stays up and the buttons stay disabled;
-            // nothing here restores them.
-            await UpdateCustomMaintenance(_currentRecord);
-            HideLoadingDialog();
+            // If UpdateAsync throws, the loading dialog hides and the buttons come back.
+            try
+            {
+                await UpdateCustomMaintenance(_currentRecord);
+            }
+            catch (Exception)
+            {
+                EnableButtons();
+                return;
+            }
+            finally
+            {
+                HideLoadingDialog();
+            }
 
             DisplayToast(Plugin.Toasts.ToastNotificationType.Success, Globalization.Translate("Common_Success"), Globalization.Translate("EditMaintRec_RecUpdated"));
 

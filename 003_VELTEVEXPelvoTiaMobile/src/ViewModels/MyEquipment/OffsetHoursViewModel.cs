@@ -63,7 +63,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             await _equipmentStore.GetItemsAsync(true);
             await _maintenanceTypeStore.GetItemsAsync(true);
 
-            if (Settings.LegacyUpgradeInProgress && Settings.LegacyUpgradeImportMaintenanceRecords)
+            if (Settings.LegacyUpgradeInProgress)
             {
                 await ImportLegacyMaintenanceRecords(PassThroughEquipment);
             }
@@ -77,9 +77,9 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 
         private async Task ImportLegacyMaintenanceRecords(VELTEVEX.Connect.Mobile.Models.MyEquipment myEquipment)
         {
-            // The upgrade is completed only when the import reports success; otherwise it stays
-            // pending.
-            if (await _upgradeService.ImportLegacyMaintenanceRecords(myEquipment)) await _upgradeService.Complete();
+            // Without the import the upgrade is done; with it, only when the import reports
+            // success, otherwise it stays pending.
+            if (!Settings.LegacyUpgradeImportMaintenanceRecords || await _upgradeService.ImportLegacyMaintenanceRecords(myEquipment)) await _upgradeService.Complete();
         }
     }
 }

@@ -90,8 +90,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
 
         public async Task Initialize()
         {
-            // Set before loading so the upgrade flag is already on even when no legacy item is
-            // found and the screen pops home.
+            // Set before loading; turned off again when no legacy item is found and the screen
+            // pops home.
             Settings.LegacyUpgradeInProgress = true;
             LegacyEquipment = await _upgradeService.LoadLegacyItemAsync();
 
@@ -99,6 +99,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             // CanUpgrade, the user is warned, then navigation returns to the root page.
             if (LegacyEquipment == null)
             {
+                Settings.LegacyUpgradeInProgress = false;
                 CanUpgrade = false;
                 UpgradeIntro = Globalization.Translate("Upgrade_FailText");
                 await DisplayAlert(Globalization.Translate("Upgrade_Failed_DialogHeader"), Globalization.Translate("Upgrade_Failed_DialogText"), Globalization.Translate("Button_Home"));

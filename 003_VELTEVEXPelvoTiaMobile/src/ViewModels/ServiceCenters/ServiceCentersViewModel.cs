@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -312,7 +313,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
                                               {
                                                   MapPin = new Pin
                                                            {
-                                                               Position = new Position(double.Parse(ServiceCenters[i].Latitude), double.Parse(ServiceCenters[i].Longitude)),
+                                                               Position = new Position(double.Parse(ServiceCenters[i].Latitude, CultureInfo.InvariantCulture), double.Parse(ServiceCenters[i].Longitude, CultureInfo.InvariantCulture)),
                                                                Label = ServiceCenters[i].Name,
                                                            },
                                                   ServiceCenter = ServiceCenters[i]

@@ -61,7 +61,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
                 {
                     Hide_Filter(sender, e);
                     MaintFilter.FadeTo(0, 100, Easing.Linear);
-                    MaintFilter.TranslateTo(0, 250, 100, Easing.Linear);
+                    MaintFilter.TranslateTo(0, 0, 100, Easing.Linear);
                 });
             }
         }

@@ -26,8 +26,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.ProductRegistration
 
         /// <summary>
         /// async void so the awaited Initialize can run inside the lifecycle override; an exception
-        /// thrown after the await is not observed by any caller. Each appearance adds another web
-        /// view to PageGrid.
+        /// thrown after the await is not observed by any caller. Each appearance replaces the web
+        /// view in PageGrid.
         /// </summary>
         protected override async void OnAppearing()
         {
@@ -45,6 +45,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.ProductRegistration
                 ProductRegistrationPageUrl = _viewModel.ProductRegistrationUrl
             };
 
+            PageGrid.Children.Clear();
             PageGrid.Children.Add(webView);
             AnalyticsTracker.TrackAppPage("Product Registration");
         }
