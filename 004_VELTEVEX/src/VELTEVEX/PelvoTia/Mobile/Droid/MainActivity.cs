@@ -43,8 +43,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid
             SetHockeyApp();
 
             // The container is process-wide and survives activity recreation, so it is built only
-            // once; a second OnCreate reuses the first registrations, including lambdas that
-            // captured the first activity instance.
+            // once; a second OnCreate reuses the first registrations, whose lambdas reach the
+            // activity through Current.
             if (!Resolver.IsSet)
             {
                 SetIoc();
@@ -90,17 +90,17 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid
             }).As<IPermissions>();
 
             builder.RegisterType<CookieStoreDroid>().As<IPlatformCookieStore>();
-            // OnRegistered runs once at registration, not per resolve, so the toast renderer is
-            // bound to this activity even if toasts are never requested.
-            builder.RegisterType<ToastNotificatorImplementation>().As<IToastNotificator>().OnRegistered(e =>
+            // OnActivated runs on every resolve, so the toast renderer is bound to the current
+            // activity each time toasts are requested.
+            builder.RegisterType<ToastNotificatorImplementation>().As<IToastNotificator>().OnActivated(e =>
             {
-                ToastNotificatorImplementation.Init(this, new AlertMessageBarRendererDroid());
+                ToastNotificatorImplementation.Init(Current, new AlertMessageBarRendererDroid());
             });
 
             // OnActivated runs on every resolve, and no lifetime is set, so each resolved tracker
-            // triggers native initialization again with this activity.
+            // triggers native initialization again with the current activity.
             builder.RegisterType<GoogleAnalyticsTrackerDroid>().As<IAnalyticsTracker>().OnActivated(e =>
-                    GoogleAnalyticsTrackerDroid.GetGoogleAnalyticsInstance().Initialize_NativeGAS(this)
+                    GoogleAnalyticsTrackerDroid.GetGoogleAnalyticsInstance().Initialize_NativeGAS(Current)
                  );
 
             builder.RegisterType<ExportMaintenanceRecordsDroid>().As<ExportMaintRecordsService.IExportMaintenanceRecords>();
@@ -115,10 +115,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid
             builder.RegisterType<ApplicationLoggerDroid>().As<ILogger>();
             builder.RegisterType<UpgradeDatabaseLocation>().As<IUpgradeDatabaseLocation>();
 
-            // The shared context is reset to this activity each time the service is resolved.
+            // The shared context is reset to the current activity each time the service is resolved.
             builder.RegisterType<PlatformServicesDroid>().As<IPlatformServices>().OnActivated(e =>
             {
-                PlatformServicesDroid.SetContext(this);
+                PlatformServicesDroid.SetContext(Current);
             });
 
             var assemblies = new[]

@@ -31,6 +31,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
         protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<ViewRadialProgress> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null)
+            {
+                return;
+            }
             if (Control == null)
             {
                 SetNativeControl(new Android.Widget.RelativeLayout(Context));
@@ -43,6 +47,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
             // Remembered so that a later switch away from battery clears the gauge images.
             _previousTypeIsBattery = Element.IsBattery;
             _wasBreakInOil = false;
+            // A new element on the same control starts from the ring alone.
+            Control.RemoveAllViews();
             Control.AddView(_radialProgress);
 
             ConstructControl();

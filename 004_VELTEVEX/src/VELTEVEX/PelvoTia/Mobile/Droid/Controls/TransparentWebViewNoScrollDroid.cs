@@ -11,17 +11,23 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
     public class TransparentWebViewNoScrollDroid : Xamarin.Forms.Platform.Android.WebViewRenderer
     {
         /// <summary>
-        /// Static, so every instance's page-finished client resizes whichever element was attached
-        /// most recently.
+        /// The element this renderer shows; its page-finished client resizes it.
         /// </summary>
-        private static XlabsWebview _xwebView;
+        private XlabsWebview _xwebView;
         private Android.Webkit.WebView _webView;
 
         class ResizedWebView : Android.Webkit.WebViewClient
         {
+            private readonly TransparentWebViewNoScrollDroid _renderer;
+
+            public ResizedWebView (TransparentWebViewNoScrollDroid renderer)
+            {
+                _renderer = renderer;
+            }
+
             public override async void OnPageFinished (Android.Webkit.WebView view, string url)
             {
-                if (_xwebView != null) {
+                if (_renderer._xwebView != null) {
                     // ContentHeight can still be 0 when the page reports finished, so it is polled
                     // every 100 ms for at most 10 tries (about one second); after that the height
                     // is applied even if still 0.
@@ -36,7 +42,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
                         }
                     }
 
-                    _xwebView.HeightRequest = view.ContentHeight;
+                    _renderer._xwebView.HeightRequest = view.ContentHeight;
                 }
 
                 base.OnPageFinished (view, url);
@@ -52,7 +58,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
             // The client is set only on first attach, so a reused native view keeps a single
             // client.
             if (e.OldElement == null) {
-                _webView.SetWebViewClient (new ResizedWebView ());
+                _webView.SetWebViewClient (new ResizedWebView (this));
             }
 
             Control.SetBackgroundColor (Android.Graphics.Color.Transparent);

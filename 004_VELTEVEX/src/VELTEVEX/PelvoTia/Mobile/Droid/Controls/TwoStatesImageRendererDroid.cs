@@ -20,6 +20,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
         protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.Image> e)
         {
             base.OnElementChanged(e);
+            // The touch handler is added once, on first attach, and reads the current element.
+            if (e.OldElement != null)
+                return;
 
             Control.Touch += (object s, Android.Views.View.TouchEventArgs e2) =>
             {
@@ -28,7 +31,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
                     // Source must be a FileImageSource or the cast throws. The file name without
                     // ".png" names the drawable, and its "_selected" variant is shown while
                     // pressed.
-                    var source = (FileImageSource)e.NewElement.Source;
+                    var source = (FileImageSource)Element.Source;
                     _filename = source.File.Replace(".png", string.Empty);
                     Control.SetImageResource(Resources.GetIdentifier(_filename + "_selected", "drawable", Context.PackageName));
                     // The down point is kept so that later moves and the release can be measured
