@@ -28,14 +28,14 @@ using Xunit;
 namespace VELTEVEX.Tests
 {
     /// <summary>
-    /// Issue A: the data layer (002's stores and StoreManager over the Azure client stand-in) syncs
+    /// The data layer (VELTEVEX.Connect.Mobile's stores and StoreManager over the Azure client stand-in) syncs
     /// a user's machines and records with the backend.
     /// </summary>
-    public class IssueA_DataLayerTests : IDisposable
+    public class DataLayerTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "veltevex-a-" + Guid.NewGuid().ToString("N"));
 
-        public IssueA_DataLayerTests()
+        public DataLayerTests()
         {
             HostSettings.BackendFolder = Path.Combine(_root, "backend");
             HostSettings.Offline = false;
@@ -195,7 +195,7 @@ namespace VELTEVEX.Tests
         }
 
         /// <summary>
-        /// One phone: its own data folder, an Autofac container with 002's stores and StoreManager,
+        /// One phone: its own data folder, an Autofac container with VELTEVEX.Connect.Mobile's stores and StoreManager,
         /// the client AzureClient makes, and a signed-in user.
         /// </summary>
         private class Phone
