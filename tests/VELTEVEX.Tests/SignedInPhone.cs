@@ -9,7 +9,7 @@ using VELTEVEX.PelvoTia.Mobile.Views.Welcome;
 namespace VELTEVEX.Tests
 {
     /// <summary>
-    /// For the tests of every issue: a phone started on fresh folders with a user signed in through the
+    /// For every test of the app: a phone started on fresh folders with a user signed in through the
     /// welcome page, as a user does it (the menu's Log In, the terms check box, Get Started, the sign-in form).
     /// </summary>
     public static class SignedInPhone

@@ -11,9 +11,9 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    public class IssueB_StartTests
+    public class StartTests
     {
-        static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "veltevex-b-" + Guid.NewGuid().ToString("N"))).FullName;
+        static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "veltevex-" + Guid.NewGuid().ToString("N"))).FullName;
 
         [Fact]
         public void SignedOutStartShowsTheWelcomeCarouselAndTheGuestMenu()

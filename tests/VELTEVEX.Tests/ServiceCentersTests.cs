@@ -9,8 +9,8 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue J: find service centres near a zip code, list and map, call.</summary>
-    public class IssueJ_ServiceCentersTests
+    /// <summary>Find service centres near a zip code, list and map, call.</summary>
+    public class ServiceCentersTests
     {
         static Phone StartApp()
         {

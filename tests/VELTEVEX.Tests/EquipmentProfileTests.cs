@@ -13,8 +13,8 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue G: the equipment profile: nickname, picture, delete.</summary>
-    public class IssueG_EquipmentProfileTests
+    /// <summary>The equipment profile: nickname, picture, delete.</summary>
+    public class EquipmentProfileTests
     {
         static MyEquipment Stored(AndroidHost.Phone phone, string id) =>
             phone.Run(() => Resolver.Resolve<IMyEquipmentStore>().GetItemAsync(id)).GetAwaiter().GetResult();
@@ -26,7 +26,7 @@ namespace VELTEVEX.Tests
         {
             using (var phone = SignedInPhone.Start())
             {
-                var machine = IssueF_DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 3);
+                var machine = DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 3);
                 var screen = phone.Do("tap Front lawn");
                 Assert.IsType<EquipmentProfilePage>(phone.CurrentPage);
 
@@ -48,7 +48,7 @@ namespace VELTEVEX.Tests
         {
             using (var phone = SignedInPhone.Start())
             {
-                var machine = IssueF_DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 2);
+                var machine = DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 2);
                 machine.HoursRun = 10;
                 machine.HasConnected = true;
                 phone.Run(() => Resolver.Resolve<IMyEquipmentStore>().UpdateAsync(machine)).GetAwaiter().GetResult();
@@ -79,7 +79,7 @@ namespace VELTEVEX.Tests
                 string taken;
                 using (var phone = SignedInPhone.Start(backendFolder: backend))
                 {
-                    IssueF_DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 3);
+                    DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 3);
                     phone.Do("tap Front lawn");
                     phone.Do("tap 1");
                     phone.Do("answer Take a new photo");
@@ -109,8 +109,8 @@ namespace VELTEVEX.Tests
         {
             using (var phone = SignedInPhone.Start())
             {
-                var first = IssueF_DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 3);
-                var second = IssueF_DashboardTests.AddActiveMachine(phone, "eq-rt42", "Tractor", 4, ("eq-rt42-10hour", 2));
+                var first = DashboardTests.AddActiveMachine(phone, "eq-pt21", "Front lawn", 3);
+                var second = DashboardTests.AddActiveMachine(phone, "eq-rt42", "Tractor", 4, ("eq-rt42-10hour", 2));
 
                 foreach (var machine in new[] { second, first })
                 {

@@ -5,12 +5,12 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue O: the dashboard shows what the connected machine reports now: its battery voltage and its hours.</summary>
-    public class IssueO_DashboardReadingsTests : IDisposable
+    /// <summary>The dashboard shows what the connected machine reports now: its battery voltage and its hours.</summary>
+    public class DashboardReadingsTests : IDisposable
     {
         readonly string _devices = Path.Combine(SignedInPhone.NewFolder(), "devices.json");
 
-        public IssueO_DashboardReadingsTests()
+        public DashboardReadingsTests()
         {
             HostSettings.BleDevicesFile = _devices;
         }
@@ -23,10 +23,10 @@ namespace VELTEVEX.Tests
         [Fact]
         public void NewReadingsOfTheConnectedMachineReachTheDashboardAndItsAlerts()
         {
-            IssueE_BluetoothTests.InRange(_devices, 37.5, 12.6);
+            BluetoothTests.InRange(_devices, 37.5, 12.6);
             using (var phone = SignedInPhone.Start())
             {
-                IssueE_BluetoothTests.ScanForMachine(phone);
+                BluetoothTests.ScanForMachine(phone);
                 phone.WaitFor("row: PT Hour Meter 4021");
                 phone.Do("tap link: PT Hour Meter 4021");
                 phone.WaitFor("Starting Hours");
@@ -41,7 +41,7 @@ namespace VELTEVEX.Tests
                 Assert.Contains("row: OIL CHANGE | 050 | . | 0 | hrs | 50.0 hrs", phone.Do("back"));
 
                 // The machine runs on while the app shows another page.
-                IssueE_BluetoothTests.InRange(_devices, 90, 11.9);
+                BluetoothTests.InRange(_devices, 90, 11.9);
                 phone.Do("tap Front lawn");
                 phone.WaitFor("Delete Equipment");
                 phone.Do("back");

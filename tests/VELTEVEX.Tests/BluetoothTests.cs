@@ -17,14 +17,14 @@ using Xunit;
 namespace VELTEVEX.Tests
 {
     /// <summary>
-    /// Issue E: a machine is added over Bluetooth from the simulated machines in range, and its hours are read.
+    /// A machine is added over Bluetooth from the simulated machines in range, and its hours are read.
     /// </summary>
-    public class IssueE_BluetoothTests : IDisposable
+    public class BluetoothTests : IDisposable
     {
         const string DeviceId = "3f2a6c1e-8b47-4d2a-9e51-0c7d1b2a4e01";
         readonly string _devices = Path.Combine(SignedInPhone.NewFolder(), "devices.json");
 
-        public IssueE_BluetoothTests()
+        public BluetoothTests()
         {
             HostSettings.BleDevicesFile = _devices;
         }

@@ -18,9 +18,9 @@ using Xunit;
 namespace VELTEVEX.Tests
 {
     /// <summary>
-    /// Issue K: the operator manual behind its terms, product registration and the user profile.
+    /// The operator manual behind its terms, product registration and the user profile.
     /// </summary>
-    public class IssueK_ManualRegistrationProfileTests : IDisposable
+    public class ManualRegistrationProfileTests : IDisposable
     {
         public void Dispose() => HostSettings.Offline = false;
 

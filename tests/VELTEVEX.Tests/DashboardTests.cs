@@ -20,8 +20,8 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue F: the dashboard of the active machine, its gauges, and the maintenance alerts.</summary>
-    public class IssueF_DashboardTests
+    /// <summary>The dashboard of the active machine, its gauges, and the maintenance alerts.</summary>
+    public class DashboardTests
     {
         /// <summary>Stores a machine of the user (with maintenance done at the given hours), makes it active and opens the dashboard, as adding one does.</summary>
         internal static MyEquipment AddActiveMachine(Phone phone, string equipmentId, string nickname, double hours, params (string typeId, double hoursRecorded)[] done)

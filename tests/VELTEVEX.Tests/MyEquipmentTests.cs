@@ -15,9 +15,9 @@ using MyEquipment = VELTEVEX.Connect.Mobile.Models.MyEquipment;
 namespace VELTEVEX.Tests
 {
     /// <summary>
-    /// Issue D: a signed-in user adds machines by serial number on My Equipment and sets hours by hand.
+    /// A signed-in user adds machines by serial number on My Equipment and sets hours by hand.
     /// </summary>
-    public class IssueD_MyEquipmentTests : IDisposable
+    public class MyEquipmentTests : IDisposable
     {
         public void Dispose()
         {

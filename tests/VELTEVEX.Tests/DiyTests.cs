@@ -12,13 +12,13 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue I: the do-it-yourself page of a maintenance type: steps, videos, parts and cart.</summary>
-    public class IssueI_DiyTests
+    /// <summary>The do-it-yourself page of a maintenance type: steps, videos, parts and cart.</summary>
+    public class DiyTests
     {
         /// <summary>A signed-in phone with an active PT21, on the DIY page of its oil change (opened from the item's details).</summary>
         static Phone OpenOilChangeDiy()
         {
-            var (phone, _) = IssueH_MaintenanceRecordsTests.StartWithMachine(1);
+            var (phone, _) = MaintenanceRecordsTests.StartWithMachine(1);
             phone.Run(() => XLabs.Ioc.Resolver.Resolve<VELTEVEX.Connect.Mobile.Service.INavigationService>().NavigateMenu(VELTEVEX.Connect.Mobile.Models.MenuType.Dashboard));
             phone.WaitFor("OIL CHANGE");
             phone.Do("tap OIL CHANGE");

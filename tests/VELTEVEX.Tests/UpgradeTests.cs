@@ -15,10 +15,10 @@ using Xunit;
 namespace VELTEVEX.Tests
 {
     /// <summary>
-    /// Issue M: a phone holding the legacy app's settings and database is offered the upgrade after
+    /// A phone holding the legacy app's settings and database is offered the upgrade after
     /// sign-in, and imports (or abandons) the old machine's records.
     /// </summary>
-    public class IssueM_UpgradeTests
+    public class UpgradeTests
     {
         /// <summary>A data folder as the legacy app left it: its settings and maintenance.db (as the README makes them).</summary>
         static string LegacyDataFolder()
@@ -135,7 +135,7 @@ namespace VELTEVEX.Tests
                 phone.Do("answer Home");
                 phone.Do("menu");
                 phone.Do("tap Manage Equipment");
-                IssueD_MyEquipmentTests.AddMachine(phone, "PT21000102", "Shed", "20");
+                MyEquipmentTests.AddMachine(phone, "PT21000102", "Shed", "20");
                 Assert.True(phone.Run(() => Resolver.Resolve<IUpgradeService>().CheckUpgradeStatus()));
             }
 

@@ -17,8 +17,8 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue L: the menu's information pages and links.</summary>
-    public class IssueL_InfoPagesTests
+    /// <summary>The menu's information pages and links.</summary>
+    public class InfoPagesTests
     {
         static MenuType[] Menu(Phone phone) => phone.Run(() =>
             ((MasterPageViewModel)((MasterPage)((MasterDetailPage)Application.Current.MainPage).Master).BindingContext)

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    public class IssueC_SignInTests
+    public class SignInTests
     {
         static readonly MenuType[] SignedInMenu =
         {

@@ -18,8 +18,8 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue H: the maintenance log, its filter, a maintenance's details and reset, editing and deleting a record.</summary>
-    public class IssueH_MaintenanceRecordsTests
+    /// <summary>The maintenance log, its filter, a maintenance's details and reset, editing and deleting a record.</summary>
+    public class MaintenanceRecordsTests
     {
         /// <summary>Starts the phone signed in (alice) with an active PT21 at the given hours and one record per (type, hours, days ago).</summary>
         internal static (Phone phone, MyEquipment machine) StartWithMachine(double hours, params (string type, double hours, int daysAgo)[] records)
