@@ -33,7 +33,7 @@ namespace VELTEVEX.Tests
     /// </summary>
     public class DataLayerTests : IDisposable
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "veltevex-a-" + Guid.NewGuid().ToString("N"));
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "veltevex-" + Guid.NewGuid().ToString("N"));
 
         public DataLayerTests()
         {
