@@ -14,8 +14,8 @@ using Xunit;
 
 namespace VELTEVEX.Tests
 {
-    /// <summary>Issue N: 004's renderers run on the Android stand-in.</summary>
-    public class IssueN_RendererTests
+    /// <summary>The Android part's renderers run on the Android stand-in.</summary>
+    public class RendererTests
     {
         static Phone StartApp()
         {
