@@ -75,8 +75,8 @@ namespace VELTEVEX.Connect.Core.Constants
         /// These two are literal option values, not resource keys, so they are compared or sent as
         /// they stand and must not be localized.
         /// </summary>
-        public const string SC_PURSCHAED_FROM_OPTION_INDEPENDENT = "independent";
-        public const string SC_PURSCHAED_FROM_OPTION_NON_INDEPENDENT = "non-independent";
+        public const string SC_PURCHASED_FROM_OPTION_INDEPENDENT = "independent";
+        public const string SC_PURCHASED_FROM_OPTION_NON_INDEPENDENT = "non-independent";
         public const string SC_NO_SERVICE_CENTERS_FOUND_ALERT_TEXT = "ServiceCenter_NoServiceCenterFoundText";
         public const string SC_NO_SERVICE_CENTERS_FOUND_ALERT_TITLE = "ServiceCenter_NoServiceCenterFoundTitle";
         public const string SC_NO_INTERNET_CONNECTION_ERROR_MESSAGE = "ServiceCenter_NoInternetConnectionText";
@@ -84,7 +84,7 @@ namespace VELTEVEX.Connect.Core.Constants
         /// The value's spelling "ServicCenters" is what the resource must carry; correcting only
         /// one side breaks the lookup.
         /// </summary>
-        public const string CS_UPDGRADE_GOOGLE_PLAY_ERROR_MESSAGE = "ServicCenters_UpgradeGooglePlay_Error";
+        public const string CS_UPGRADE_GOOGLE_PLAY_ERROR_MESSAGE = "ServicCenters_UpgradeGooglePlay_Error";
 
         public const string AMRP_DESCRIPTION_REQUIRED = "AddMaintRec_DescriptionRequired";
         public const string AMRP_CREATED_RECORD = "AddMaintRec_CreatedRecord";

@@ -82,8 +82,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
                 return;
             // The first option is the independent dealer; the locator takes the literal values.
             var purchasedFrom = PurchasedFromPickerSelectedIndex == 0
-                ? PageSpecific.SC_PURSCHAED_FROM_OPTION_INDEPENDENT
-                : PageSpecific.SC_PURSCHAED_FROM_OPTION_NON_INDEPENDENT;
+                ? PageSpecific.SC_PURCHASED_FROM_OPTION_INDEPENDENT
+                : PageSpecific.SC_PURCHASED_FROM_OPTION_NON_INDEPENDENT;
             var mileRadius = MilesPickerItems.ElementAt(MilesPickerSelectedIndex);
             await NavigationService.CurrentNavigation.PushAsync(new ServiceCenterPage(purchasedFrom, mileRadius, ZipEntryText));
         }
