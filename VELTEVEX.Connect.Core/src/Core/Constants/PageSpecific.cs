@@ -119,10 +119,7 @@ namespace VELTEVEX.Connect.Core.Constants
         /// change without a code change.
         /// </summary>
         public const string DIY_SINGLE_VIDEO_HTML_TEMPLATE = "Diy_Single_Video_HTML_Template";
-        /// <summary>
-        /// The verbatim prefix has no effect here because the string has no escapes.
-        /// </summary>
-        public const string DIY_MULTI_VIDEO_HTML_TEMPLATE = @"Diy_MultiVideoHTML_Template";
+        public const string DIY_MULTI_VIDEO_HTML_TEMPLATE = "Diy_MultiVideoHTML_Template";
         public const string DIY_LEGACY_VIDEO_SHORT_URL = "Diy_LegacyVideoShortUrl";
         public const string DIY_YOUTUBE_EMBED_URL = "Diy_YouTubeEmbedUrl";
         public const string DIY_PARTS_ADD_TO_CART_URL = "Diy_PartsList_AddToCartUrl";
