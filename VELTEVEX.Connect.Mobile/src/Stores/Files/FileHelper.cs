@@ -12,7 +12,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Files
     public static class FileHelper
     {
         /// <summary>Copies a picture into the item's folder and returns the copy's path.</summary>
-        public static async Task<string> CopyTodoItemFileAsync(string itemId, string filePath)
+        public static async Task<string> CopyItemFileAsync(string itemId, string filePath)
         {
             IFolder localStorage = FileSystem.Current.LocalStorage;
 

@@ -162,7 +162,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
 
             // The file is copied into the local per-item store first; only its bare file name is
             // recorded, since the path is resolved from the item id later.
-            var filename = await FileHelper.CopyTodoItemFileAsync(item.Id, imagePath);
+            var filename = await FileHelper.CopyItemFileAsync(item.Id, imagePath);
             var file = await Microsoft.WindowsAzure.MobileServices.Files.MobileServiceSyncTableExtensions.AddFileAsync(Table, item, Path.GetFileName(filename));
 
             return file;
