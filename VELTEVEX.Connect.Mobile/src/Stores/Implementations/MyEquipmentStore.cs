@@ -162,8 +162,8 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
 
             // The file is copied into the local per-item store first; only its bare file name is
             // recorded, since the path is resolved from the item id later.
-            var filename = await FileHelper.CopyItemFileAsync(item.Id, imagePath);
-            var file = await Microsoft.WindowsAzure.MobileServices.Files.MobileServiceSyncTableExtensions.AddFileAsync(Table, item, Path.GetFileName(filename));
+            var localPath = await FileHelper.CopyItemFileAsync(item.Id, imagePath);
+            var file = await Microsoft.WindowsAzure.MobileServices.Files.MobileServiceSyncTableExtensions.AddFileAsync(Table, item, Path.GetFileName(localPath));
 
             return file;
         }
