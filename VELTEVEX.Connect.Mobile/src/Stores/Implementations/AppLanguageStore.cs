@@ -23,13 +23,13 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
             // possible; the argument is passed to the base store as false.
             await SyncAsync(false).ConfigureAwait(false);
 
-            var stuff = await Table
+            var languages = await Table
                 .Where(al => al.LanguageCode == twoLetterLanguageCode)
                 .ToEnumerableAsync().ConfigureAwait(false);
 
             // Returns null when no language has this code; with duplicate codes the first returned
             // record wins.
-            var result = stuff.FirstOrDefault();
+            var result = languages.FirstOrDefault();
 
             return result;
         }
