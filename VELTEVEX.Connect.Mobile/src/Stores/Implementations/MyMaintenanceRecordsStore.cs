@@ -72,17 +72,17 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
             // When no row has this id, this empty record is returned rather than null, so callers
             // cannot use null to test for absence.
             MyMaintenanceRecords myMaintenanceRecord = new MyMaintenanceRecords();
-            var item = await Table.Where(x => x.Id == id).ToEnumerableAsync().ConfigureAwait(false);
-            var toList = item.ToList();
+            var items = await Table.Where(x => x.Id == id).ToEnumerableAsync().ConfigureAwait(false);
+            var itemsList = items.ToList();
 
             // Types are loaded before the record is known to exist, so the type lookup runs even
             // when the id matches nothing.
             var maintenanceTypes = await _maintenanceTypeStore.GetItemsAsync();
             var maintenanceTypesList = maintenanceTypes.ToList();
 
-            if (toList.Any())
+            if (itemsList.Any())
             {
-                myMaintenanceRecord = toList.FirstOrDefault();
+                myMaintenanceRecord = itemsList.FirstOrDefault();
                 myMaintenanceRecord.MaintenanceType = maintenanceTypesList.FirstOrDefault(x => x.Id == myMaintenanceRecord.MaintenanceTypeId);
             }
             return myMaintenanceRecord;
