@@ -29,9 +29,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
 
             // Returns null when no language has this code; with duplicate codes the first returned
             // record wins.
-            var result = languages.FirstOrDefault();
-
-            return result;
+            return languages.FirstOrDefault();
         }
     }
 }

@@ -22,9 +22,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
 
         private IMobileServiceClient CreateClient()
         {
-            MobileServiceClient client = new MobileServiceClient("https://app-backend.example");
-
-            return client;
+            return new MobileServiceClient("https://app-backend.example");
         }
     }
 }

@@ -51,9 +51,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
             if (forceRefresh)
                 await PullLatestAsync(false).ConfigureAwait(false);
 
-            var items = await Table.ToEnumerableAsync().ConfigureAwait(false);
-
-            return items;
+            return await Table.ToEnumerableAsync().ConfigureAwait(false);
         }
 
         public virtual async Task<T> GetItemAsync(string id)

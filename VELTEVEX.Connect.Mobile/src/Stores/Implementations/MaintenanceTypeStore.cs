@@ -39,8 +39,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
         /// </summary>
         public async Task<IEnumerable<MaintenanceType>> GetMaintenanceTypeByEquipmentId(string equipmentId)
         {
-            var output = await Table.Where(x => x.EquipmentId == equipmentId).ToEnumerableAsync();
-            return output;
+            return await Table.Where(x => x.EquipmentId == equipmentId).ToEnumerableAsync();
         }
     }
 }

@@ -163,9 +163,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
             // The file is copied into the local per-item store first; only its bare file name is
             // recorded, since the path is resolved from the item id later.
             var localPath = await FileHelper.CopyItemFileAsync(item.Id, imagePath);
-            var file = await Microsoft.WindowsAzure.MobileServices.Files.MobileServiceSyncTableExtensions.AddFileAsync(Table, item, Path.GetFileName(localPath));
-
-            return file;
+            return await Microsoft.WindowsAzure.MobileServices.Files.MobileServiceSyncTableExtensions.AddFileAsync(Table, item, Path.GetFileName(localPath));
         }
 
         public async Task DeleteFileAsync(MobileServiceFile file)
@@ -183,8 +181,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
             var files = await Microsoft.WindowsAzure.MobileServices.Files.MobileServiceSyncTableExtensions.GetFilesAsync(Table, item);
             // Returns null when no attached file has exactly this name; the name comparison is
             // case-sensitive.
-            var fileItem = files.FirstOrDefault(file => file.Name == fileName);
-            return fileItem;
+            return files.FirstOrDefault(file => file.Name == fileName);
         }
 
         public async Task<string> DownloadFileAsync(MobileServiceFile file)
@@ -192,9 +189,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
             // The null-conditional guards keep logging from throwing; a null file still reaches
             // the download call below.
             Logger.Report("++ Downloading ParentId: " + (file?.ParentId ?? "n/a") + " file: " + (file?.Name ?? "n/a"));
-            string localPath = await _fileSyncDevice.DownloadFileAsync(Table, file);
-
-            return localPath;
+            return await _fileSyncDevice.DownloadFileAsync(Table, file);
         }
 
         #endregion

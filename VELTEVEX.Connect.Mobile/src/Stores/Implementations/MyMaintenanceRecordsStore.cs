@@ -62,8 +62,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
                 myMaintenanceRecord.MaintenanceType = maintenanceType;
             }
 
-            var collection = new ObservableCollection<MyMaintenanceRecords>(itemsList);
-            return collection;
+            return new ObservableCollection<MyMaintenanceRecords>(itemsList);
         }
 
         public override async Task<MyMaintenanceRecords> GetItemAsync(string id)
@@ -111,9 +110,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
                 
             }
 
-               var collection = new ObservableCollection<MyMaintenanceRecords>(myMaintenanceRecords);
-
-               return collection;
+            return new ObservableCollection<MyMaintenanceRecords>(myMaintenanceRecords);
         }
     }
 }
