@@ -80,7 +80,7 @@ namespace VELTEVEX.Connect.Mobile.Stores.Implementations
 
                 // The returned files are not used here; only SetImagesAsync populates the item's
                 // pictures.
-                var files = await GetFilesAsync(myEquipmentItem).ConfigureAwait(false);
+                await GetFilesAsync(myEquipmentItem).ConfigureAwait(false);
                 await myEquipmentItem.SetImagesAsync();
             }
 
