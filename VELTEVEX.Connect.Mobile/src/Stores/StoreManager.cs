@@ -75,7 +75,7 @@ namespace VELTEVEX.Connect.Mobile.Stores
                 // signed-in user; with no local rows there is nothing to purge.
                 if (
                     myEquipments.Any() &&
-                    myEquipments.ToList().All(x => x.UserProfileId != _authenticator.UserId))
+                    myEquipments.All(x => x.UserProfileId != _authenticator.UserId))
                 {
                     await PurgeUserData();
                 }
