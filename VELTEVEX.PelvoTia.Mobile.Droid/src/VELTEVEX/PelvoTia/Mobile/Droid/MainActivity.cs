@@ -111,7 +111,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid
           
             builder.RegisterType<FeedbackAndroid>().As<VELTEVEX.Connect.Mobile.Service.IFeedback>();
             builder.RegisterType<XLabs.Platform.Services.Network>().As<XLabs.Platform.Services.INetwork>();
-            builder.RegisterType<DeviceLocal>().As<IDeviceLocale>();
+            builder.RegisterType<DeviceLocale>().As<IDeviceLocale>();
             builder.RegisterType<ApplicationLoggerDroid>().As<ILogger>();
             builder.RegisterType<UpgradeDatabaseLocation>().As<IUpgradeDatabaseLocation>();
 

@@ -6,7 +6,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Service
     /// <summary>
     /// The phone's language and region as a .NET culture name, e.g. "en-US".
     /// </summary>
-    public class DeviceLocal : IDeviceLocale
+    public class DeviceLocale : IDeviceLocale
     {
         public string GetDeviceLocale()
         {
