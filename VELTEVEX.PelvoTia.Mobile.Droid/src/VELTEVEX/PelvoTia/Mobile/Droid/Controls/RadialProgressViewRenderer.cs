@@ -242,15 +242,15 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
 
         public void SetBorderColor(Android.Graphics.Color color)
         {
-            var newRadialProgressBgBoarderPaint = new Paint();
-            newRadialProgressBgBoarderPaint.SetStyle(Paint.Style.Stroke);
-            newRadialProgressBgBoarderPaint.Color = color;
-            newRadialProgressBgBoarderPaint.AntiAlias = true;
+            var newRadialProgressBgBorderPaint = new Paint();
+            newRadialProgressBgBorderPaint.SetStyle(Paint.Style.Stroke);
+            newRadialProgressBgBorderPaint.Color = color;
+            newRadialProgressBgBorderPaint.AntiAlias = true;
 
             // Replaces the library's private paint by field name. If that field is renamed,
             // GetField returns null and SetValue throws.
             typeof(RadialProgressView).GetField("bgBorderPaint", BindingFlags.Instance | BindingFlags.NonPublic)
-                   .SetValue(this, newRadialProgressBgBoarderPaint);
+                   .SetValue(this, newRadialProgressBgBorderPaint);
         }
 
         public void SetCircleColor(Android.Graphics.Color color)
