@@ -73,20 +73,20 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
             // The ring value is the share of the interval left: (HoursRecorded + interval -
             // ActiveHourCount) / interval. For example, recorded 100, interval 50 and active 130
             // give 20 / 50 = 0.4.
-            double? breakin;
+            double? interval;
             // The break-in interval applies only while HoursRecorded is 0 and the type has a
             // nonzero break-in interval; otherwise the regular hours interval is used.
             if (Element?.HoursRecorded == 0 && Element?.MaintenanceType?.BreakInInterval != 0)
             {
-                breakin = Element?.MaintenanceType?.BreakInInterval;
+                interval = Element?.MaintenanceType?.BreakInInterval;
             }
             else
             {
-                breakin = Element?.MaintenanceType?.HoursInterval;
+                interval = Element?.MaintenanceType?.HoursInterval;
             }
 
             //set value
-            _radialProgress.Value = breakin == null ? (float)((Element.HoursRecorded + breakin.GetValueOrDefault()) - Element.ActiveHourCount) / (float)Element.MaintenanceType.HoursInterval : (float)((Element.HoursRecorded + breakin.GetValueOrDefault()) - Element.ActiveHourCount) / (float)breakin;
+            _radialProgress.Value = interval == null ? (float)((Element.HoursRecorded + interval.GetValueOrDefault()) - Element.ActiveHourCount) / (float)Element.MaintenanceType.HoursInterval : (float)((Element.HoursRecorded + interval.GetValueOrDefault()) - Element.ActiveHourCount) / (float)interval;
 
             //add fail safe for if the active hours go over
             if (_radialProgress.Value <= 0)
@@ -97,7 +97,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
             }
 
             //set color
-            if (((Element.HoursRecorded + breakin.GetValueOrDefault()) - Element.ActiveHourCount) <= 5)
+            if (((Element.HoursRecorded + interval.GetValueOrDefault()) - Element.ActiveHourCount) <= 5)
             {
                 // Five or fewer hours left is red whatever the fraction. Otherwise more than a
                 // quarter of the interval left is green, and a quarter or less is yellow.
