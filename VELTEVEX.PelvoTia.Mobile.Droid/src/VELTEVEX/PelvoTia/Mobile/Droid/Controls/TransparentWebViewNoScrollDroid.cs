@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using XlabsWebview = VELTEVEX.Connect.Mobile.Controls.TransparentWebViewNoScroll;
+using VELTEVEX.Connect.Mobile.Controls;
 using VELTEVEX.PelvoTia.Mobile.Droid.Controls;
 using WebView = Xamarin.Forms.WebView;
 
@@ -13,7 +13,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
         /// <summary>
         /// The element this renderer shows; its page-finished client resizes it.
         /// </summary>
-        private XlabsWebview _xwebView;
+        private TransparentWebViewNoScroll _formsWebView;
         private Android.Webkit.WebView _webView;
 
         class ResizedWebView : Android.Webkit.WebViewClient
@@ -27,7 +27,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
 
             public override async void OnPageFinished (Android.Webkit.WebView view, string url)
             {
-                if (_renderer._xwebView != null) {
+                if (_renderer._formsWebView != null) {
                     // ContentHeight can still be 0 when the page reports finished, so it is polled
                     // every 100 ms for at most 10 tries (about one second); after that the height
                     // is applied even if still 0.
@@ -42,7 +42,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
                         }
                     }
 
-                    _renderer._xwebView.HeightRequest = view.ContentHeight;
+                    _renderer._formsWebView.HeightRequest = view.ContentHeight;
                 }
 
                 base.OnPageFinished (view, url);
@@ -52,7 +52,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Controls
         protected override void OnElementChanged (Xamarin.Forms.Platform.Android.ElementChangedEventArgs<WebView> e)
         {
             base.OnElementChanged (e);
-            _xwebView = e.NewElement as XlabsWebview;
+            _formsWebView = e.NewElement as TransparentWebViewNoScroll;
             _webView = Control;
 
             // The client is set only on first attach, so a reused native view keeps a single
