@@ -18,7 +18,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Droid.Service
 
         public bool PlatformServicesAvailable()
         {
-            // The stand-in phone has its maps and geocoder built in; they need only a context.
+            // Maps and the geocoder need only a context.
             return _context != null;
         }
     }
