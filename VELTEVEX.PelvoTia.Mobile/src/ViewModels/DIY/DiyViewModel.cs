@@ -33,7 +33,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
         private const string _iframeBackground = "#EFEFEF";
         private const string UNIT_IMAGE = "UNIT_IMG";
         private const int ADD_TO_CART_HEIGHT = 10;
-        private const string PROUDCT_ID_TOKEN = "{PRODUCT_ID}";
+        private const string PRODUCT_ID_TOKEN = "{PRODUCT_ID}";
         private const string CAT_ENTRY_ID_TOKEN = "{CATENTRY_ID}";
         private const int ADD_TO_CART_LOADING_DIALOG_DELAY = 4000;
 
@@ -55,8 +55,8 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
         private bool _videoVisibility;
         private Color _partsListButtonBackgroundColor;
         private string _partsImageSource;
-        private bool _partsVisiblity;
-        private bool _partsShoppingCartVisiblity;
+        private bool _partsVisibility;
+        private bool _partsShoppingCartVisibility;
         private ObservableCollection<DiyVideo> _diyVideos;
         private ObservableCollection<DiyStep> _stepByStepInstructions;
         private ObservableCollection<Part> _partsList;
@@ -190,19 +190,19 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
         public static string PartsImageSourceProperty = nameof(PartsImageSource);
         public bool PartsVisibility
         {
-            get { return _partsVisiblity; }
+            get { return _partsVisibility; }
             set
             {
-                _partsVisiblity = value;
+                _partsVisibility = value;
                 OnPropertyChanged(nameof(PartsVisibility));
             }
         }
         public bool PartsShoppingCartVisibility
         {
-            get { return _partsShoppingCartVisiblity; }
+            get { return _partsShoppingCartVisibility; }
             set
             {
-                _partsShoppingCartVisiblity = value;
+                _partsShoppingCartVisibility = value;
                 OnPropertyChanged(nameof(PartsShoppingCartVisibility));
             }
         }
@@ -565,7 +565,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
             // The same value, the part's Category, fills both the product id and the catalog entry
             // id tokens in the script; every occurrence of each token is replaced, and a pattern
             // without them is left unchanged.
-            ShoppingCartJavascriptToRunOnLoad = _addToCartJSPattern.Replace(PROUDCT_ID_TOKEN, productId)
+            ShoppingCartJavascriptToRunOnLoad = _addToCartJSPattern.Replace(PRODUCT_ID_TOKEN, productId)
                 .Replace(CAT_ENTRY_ID_TOKEN, productId);
             ShoppingCartUrl = _partsListAddToCartUrl;
             PartsShoppingCartVisibility = true;
