@@ -52,13 +52,13 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
             }
         }
 
-        public bool RecordErrorTextVibility
+        public bool RecordErrorTextVisibility
         {
             get { return _recordErrorTextVisibility; }
             set
             {
                 _recordErrorTextVisibility = value;
-                OnPropertyChanged(nameof(RecordErrorTextVibility));
+                OnPropertyChanged(nameof(RecordErrorTextVisibility));
             }
         }
 
@@ -161,13 +161,13 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
             if (string.IsNullOrEmpty(RecordText))
             {
                 RecordErrorText = Globalization.Translate("EditMaintRec_NoText");
-                RecordErrorTextVibility = true;
+                RecordErrorTextVisibility = true;
                 EnableButtons();
                 return;
             }
 
             RecordErrorText = string.Empty;
-            RecordErrorTextVibility = false;
+            RecordErrorTextVisibility = false;
 
             // Mutates the record instance passed to Initialize, so the caller's copy changes even
             // if the save then throws.
