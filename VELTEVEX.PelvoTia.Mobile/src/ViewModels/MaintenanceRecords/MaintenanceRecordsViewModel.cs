@@ -134,7 +134,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MaintenanceRecords
         public MaintenanceType MaintenanceType => Record.MaintenanceType;
         public double HoursRecorded => Record.HoursRecorded;
         public System.DateTimeOffset? DateEntered => Record.DateEntered;
-        public string DropbownImage => "arrow_black_right.png";
+        public string DropdownImage => "arrow_black_right.png";
     }
 
     /// <summary>One row of a maintenance-type filter or picker: "All" (no type), or a type.</summary>

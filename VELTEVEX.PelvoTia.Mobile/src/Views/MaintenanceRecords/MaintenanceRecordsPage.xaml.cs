@@ -241,9 +241,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
                 ContentView contentView2 = new ContentView { Padding = new Thickness(0, 0, 10, 0) };
                 CachedImage dropdownImage = new CachedImage { DownsampleToViewSize = true, HeightRequest = 10, WidthRequest = 10, HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center };
-                // Binds to the property named "DropbownImage" exactly as spelled, so the bound
+                // Binds to the property named "DropdownImage" exactly as spelled, so the bound
                 // item must expose that name.
-                dropdownImage.SetBinding(CachedImage.SourceProperty, "DropbownImage");
+                dropdownImage.SetBinding(CachedImage.SourceProperty, "DropdownImage");
                 contentView2.Content = dropdownImage;
                 grid.Children.Add(contentView2, 3, 0);
 
