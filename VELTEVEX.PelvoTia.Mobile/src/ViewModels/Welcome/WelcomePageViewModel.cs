@@ -285,7 +285,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
         /// <summary>
         /// Any status other than NotReachable counts as having an internet connection.
         /// </summary>
-        public bool InternetConnectionAccessable => _network.InternetConnectionStatus() != NetworkStatus.NotReachable;
+        public bool InternetConnectionAccessible => _network.InternetConnectionStatus() != NetworkStatus.NotReachable;
     }
 
     public class WelcomeViewModel : WelcomeBaseViewModel

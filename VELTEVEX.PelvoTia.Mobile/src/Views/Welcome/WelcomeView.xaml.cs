@@ -180,7 +180,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.Welcome
 	    {
 	        // The acceptance time is stored only when online, so ticking the box alone never
 	        // records acceptance.
-	        if (_viewModel.InternetConnectionAccessable)
+	        if (_viewModel.InternetConnectionAccessible)
 	        {
 	            //update settings
                 Settings.AcceptedTOU = DateTime.Now;
