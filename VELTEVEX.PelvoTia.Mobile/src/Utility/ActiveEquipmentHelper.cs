@@ -39,7 +39,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
                 {
                     // A stored id that no longer resolves is stale, so it is cleared and listeners
                     // get "Refresh Nav".
-                    SetActiveEqupimentSettings(string.Empty, false);
+                    SetActiveEquipmentSettings(string.Empty, false);
                     result = null;
                 }
 
@@ -49,7 +49,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
             {
                 // Clears the active id before rethrowing, so a failed load also leaves no active
                 // equipment.
-                SetActiveEqupimentSettings(string.Empty, false);
+                SetActiveEquipmentSettings(string.Empty, false);
                 throw;
             }
         }
@@ -68,7 +68,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
                     // though true is still returned.
                     if (!Settings.ActiveEquipmentId.Equals(activeEquipment.Id))
                     {
-                        SetActiveEqupimentSettings(activeEquipment.Id, activeEquipment.IsRegistered);
+                        SetActiveEquipmentSettings(activeEquipment.Id, activeEquipment.IsRegistered);
                         if (sendAlertMessage)
                         {
                             MessagingCenter.Send<IActiveEquipmentHelper>(this, "Active Equipment Changed");
@@ -78,7 +78,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
                 }
                 else
                 {
-                    SetActiveEqupimentSettings(string.Empty, false);
+                    SetActiveEquipmentSettings(string.Empty, false);
                     return false;
                 }
             }
@@ -107,14 +107,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
                 {
                     if (!Settings.ActiveEquipmentId.Equals(activeEquipmentId))
                     {
-                        SetActiveEqupimentSettings(activeEquipmentId, activeEquipment.IsRegistered);
+                        SetActiveEquipmentSettings(activeEquipmentId, activeEquipment.IsRegistered);
                         MessagingCenter.Send<IActiveEquipmentHelper>(this, "Active Equipment Changed");
                     }
                     return true;
                 }
                 else
                 {
-                    SetActiveEqupimentSettings(string.Empty, false);
+                    SetActiveEquipmentSettings(string.Empty, false);
                     return false;
                 }
             }
@@ -133,7 +133,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
             var myEquipments = await _myEquipmentStore.GetItemsAsync(false);
             if (!myEquipments.ToList().Any())
             {
-                SetActiveEqupimentSettings(string.Empty, false);
+                SetActiveEquipmentSettings(string.Empty, false);
             }
         }
 
@@ -141,7 +141,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Utility
         /// Every write, including clearing, sends "Refresh Nav" so navigation can reflect the new
         /// state.
         /// </summary>
-        private void SetActiveEqupimentSettings(string EquipmentID, bool IsRegistered)
+        private void SetActiveEquipmentSettings(string EquipmentID, bool IsRegistered)
         {
             Settings.ActiveEquipmentId = EquipmentID;
             Settings.ActiveEquipmentRegistered = IsRegistered;
