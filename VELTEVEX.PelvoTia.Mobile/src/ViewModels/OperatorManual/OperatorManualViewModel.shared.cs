@@ -21,7 +21,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
         private string _pdfUri;
         private bool _showTerms;
 
-        private const char SEPERATOR = '|';
+        private const char SEPARATOR = '|';
         private const string TERMS_HTML_KEY = "OperatorManual_TermsOfUse_HTML";
         private const int LOADING_DIALOG_DELAY = 6000;
         private const string BACKGROUND_COLOR_TOKEN = "#BACKGROUND_COLOR#";
@@ -96,7 +96,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
                 {
                     // Exact match on the whole ID, so "12" does not count as accepted when only
                     // "123" is stored.
-                    var acceptedKeys = new List<string>(termsKey.Split(SEPERATOR));
+                    var acceptedKeys = new List<string>(termsKey.Split(SEPARATOR));
 
                     if (acceptedKeys != null && acceptedKeys.Contains(ActiveEquipmentID))
                         _showTerms = false;
@@ -151,12 +151,12 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
 
             if (!string.IsNullOrEmpty(acceptedTerms))
             {
-                var acceptedKeys = new List<string>(acceptedTerms.Split(SEPERATOR));
+                var acceptedKeys = new List<string>(acceptedTerms.Split(SEPARATOR));
 
                 // Skips duplicates and an empty ID so the stored list does not gain blank or
                 // repeated entries.
                 if (!string.IsNullOrEmpty(ActiveEquipmentID) && !acceptedKeys.Contains(ActiveEquipmentID))
-                    Settings.AcceptedOperatorManualTerms = acceptedTerms + SEPERATOR + ActiveEquipmentID;
+                    Settings.AcceptedOperatorManualTerms = acceptedTerms + SEPARATOR + ActiveEquipmentID;
             }
             else
                 Settings.AcceptedOperatorManualTerms = ActiveEquipmentID;
