@@ -130,15 +130,15 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
         /// <returns>task</returns>
         private async Task TroubleShootingPhoneButtonClicked()
         {
-            var tNum = Globalization.Translate("Troubleshooting_PhoneNumber");
+            var phoneNumber = Globalization.Translate("Troubleshooting_PhoneNumber");
             // The dialer only opens when the user confirms the Call button; cancelling leaves the
             // screen unchanged.
-            if (await ConfirmAlert(tNum, null, Globalization.Translate("Button_Call"), Globalization.Translate("Button_Cancel")))
+            if (await ConfirmAlert(phoneNumber, null, Globalization.Translate("Button_Call"), Globalization.Translate("Button_Cancel")))
             {
                 // The translated number is appended unescaped, so the Troubleshooting_PhoneNumber
                 // text must form a valid tel: URI or the Uri constructor throws before the dialer
                 // opens.
-                Device.OpenUri(new Uri("tel:" + tNum));
+                Device.OpenUri(new Uri("tel:" + phoneNumber));
             }
         }
     }
