@@ -127,11 +127,11 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             // false and is otherwise identical.
             Settings.LegacyUpgradeImportMaintenanceRecords = true;
 
-            bool showModal = await ConfirmAlert(Globalization.Translate("Upgrade_BLEConnectHeaderText"), Globalization.Translate("Upgrade_BLEConnectText"), Globalization.Translate("Button_Connect"), Globalization.Translate("Button_Manual"));
+            bool connectOverBluetooth = await ConfirmAlert(Globalization.Translate("Upgrade_BLEConnectHeaderText"), Globalization.Translate("Upgrade_BLEConnectText"), Globalization.Translate("Button_Connect"), Globalization.Translate("Button_Manual"));
 
             // The confirm button means Bluetooth pairing; the other button means entering details
             // by hand.
-            if (showModal)
+            if (connectOverBluetooth)
             {
                 await NavigationService.CurrentNavigation.PushAsync(new BleScanPage(legacyItem, false));
             }
@@ -148,13 +148,13 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.MyEquipment
             // False means the connected machine starts without the legacy maintenance records.
             Settings.LegacyUpgradeImportMaintenanceRecords = false;
 
-            bool showModal = await ConfirmAlert(
+            bool connectOverBluetooth = await ConfirmAlert(
                 Globalization.Translate("Upgrade_BLEConnectHeaderText"),
                 Globalization.Translate("Upgrade_BLEConnectText"),
                 Globalization.Translate("Button_Connect"),
                 Globalization.Translate("Button_Manual"));
 
-            if (showModal)
+            if (connectOverBluetooth)
             {
                 await NavigationService.CurrentNavigation.PushAsync(new BleScanPage(legacyItem, false));
             }
