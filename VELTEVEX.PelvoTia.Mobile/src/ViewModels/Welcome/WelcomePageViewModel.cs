@@ -220,7 +220,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                 {
                     // The returned flag later picks the start page, CubHome or MyEquipmentNav. Set
                     // must finish before the nav refresh and alert start that follow.
-                    var isCubCart = await _activeEquipmentHelper.Set(false);
+                    var hasActiveEquipment = await _activeEquipmentHelper.Set(false);
 
                     NavigationService.RefreshNav();
                     MessagingCenter.Send(this, "Update Flyout Nav With Authentication");
@@ -236,7 +236,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                     }
                     else
                     {
-                        NavigationService.NavigateMenu(isCubCart ? MenuType.CubHome : MenuType.MyEquipmentNav);
+                        NavigationService.NavigateMenu(hasActiveEquipment ? MenuType.CubHome : MenuType.MyEquipmentNav);
                     }
                 }
                 catch (Exception e)
