@@ -101,12 +101,12 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
             welcomeText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
             welcomeText.Spans.Add(new Span { Text = " " + Globalization.Translate("WelcPage_WelcomeParagraphText") });
 
-            var specifyCutText = new FormattedString();
+            var howItWorksText = new FormattedString();
             // A trailing space separates the start text from the bold app name. The end text
             // carries its own leading space.
-            specifyCutText.Spans.Add(new Span { Text = Globalization.Translate("WelcPage_HowItWorksTextStart") + " " });
-            specifyCutText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
-            specifyCutText.Spans.Add(new Span { Text = " " + Globalization.Translate("WelcPage_HowItWorksTextEnd") });
+            howItWorksText.Spans.Add(new Span { Text = Globalization.Translate("WelcPage_HowItWorksTextStart") + " " });
+            howItWorksText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
+            howItWorksText.Spans.Add(new Span { Text = " " + Globalization.Translate("WelcPage_HowItWorksTextEnd") });
 
             var easyMaintenanceText = new FormattedString();
             easyMaintenanceText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
@@ -141,7 +141,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
             pages.Add(new WelcomeViewModel
             {
                 Title = Globalization.Translate("WelcPage_HowItWorks"),
-                Text = specifyCutText,
+                Text = howItWorksText,
                 IsLoginVisible = false,
             });
 
