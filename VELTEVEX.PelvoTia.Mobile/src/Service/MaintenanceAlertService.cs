@@ -103,7 +103,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
             {
                 // Types that have never been adjusted get an in-memory record at 0 hours as their
                 // baseline. Battery types are added only for equipment that has connected.
-                foreach (var maintenanceType in maintenanceTypeList.Select(maintenanceType => new MyMaintenanceRecords
+                foreach (var baselineRecord in maintenanceTypeList.Select(maintenanceType => new MyMaintenanceRecords
                 {
                     MaintenanceType = maintenanceType,
                     MaintenanceTypeId = maintenanceType.Id,
@@ -119,11 +119,11 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                 {
                     if (equipment.HasConnected)
                     {
-                        adjustedMaintRecords.Add(maintenanceType);
+                        adjustedMaintRecords.Add(baselineRecord);
                     }
-                    else if (!maintenanceType.MaintenanceType.IsBattery)
+                    else if (!baselineRecord.MaintenanceType.IsBattery)
                     {
-                        adjustedMaintRecords.Add(maintenanceType);
+                        adjustedMaintRecords.Add(baselineRecord);
                     }
                 }
             }
@@ -157,9 +157,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
 
         public async Task RefreshTotalAlerts()
         {
-            var allEquipmentTask = await _myEquipmentStore.GetItemsExpandedAsync(true);
+            var allEquipment = await _myEquipmentStore.GetItemsExpandedAsync(true);
 
-            var allItems = allEquipmentTask.ToList();
+            var allItems = allEquipment.ToList();
             var count = 0;
             foreach (var equipment in allItems)
             {
@@ -391,11 +391,11 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
                 return;
             }
 
-            var listOfMaintenanceRecordsForDeletedEquipment =
+            var deletedEquipmentAlertInfo =
                 EquipmentAlertInfoMapping[deletedEquipmentId];
             // The removed machine's alerts are subtracted from the overall total, and the active
             // count is cleared.
-            var deletedEquipmentAlerts = listOfMaintenanceRecordsForDeletedEquipment?.ToList().Count ?? 0;
+            var deletedEquipmentAlerts = deletedEquipmentAlertInfo?.ToList().Count ?? 0;
 
             EquipmentAlertInfoMapping.Remove(deletedEquipmentId);
 
