@@ -366,7 +366,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
         /// <returns></returns>
         private T ParseJsonFromKey<T>(string key) where T : class
         {
-            T returnType = null;
+            T result = null;
             var json = Service.Globalization.Translate(key);
             // A lookup that comes back equal to the key itself is treated as "no entry", the same
             // as an empty result, so a missing resource logs a message instead of trying to parse
@@ -377,7 +377,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
                 {
                     // A deserialization failure is logged and swallowed; callers always get null
                     // in that case and must check for it rather than expect an exception.
-                    returnType = JsonConvert.DeserializeObject<T>(json);
+                    result = JsonConvert.DeserializeObject<T>(json);
                 }
                 catch (Exception e)
                 {
@@ -389,7 +389,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.DIY
                 _logger.Report($"No json found for resource key: {key}");
             }
 
-            return returnType;
+            return result;
         }
 
         private void InitializeMaintenanceVideos(MaintenanceType maintType)
