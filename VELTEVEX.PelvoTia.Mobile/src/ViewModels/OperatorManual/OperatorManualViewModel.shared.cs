@@ -90,13 +90,13 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.OperatorManual
                 PdfUri = !string.IsNullOrEmpty(equipment.Equipment?.ManualUrl) ? "https://equipment-files.example/equipment/PDFs/" + equipment.Equipment.ManualUrl : string.Empty;
                 ActiveEquipmentID = equipment.EquipmentId;
 
-                string termsKey = Settings.AcceptedOperatorManualTerms;
+                string acceptedTerms = Settings.AcceptedOperatorManualTerms;
 
-                if (termsKey != null)
+                if (acceptedTerms != null)
                 {
                     // Exact match on the whole ID, so "12" does not count as accepted when only
                     // "123" is stored.
-                    var acceptedKeys = new List<string>(termsKey.Split(SEPARATOR));
+                    var acceptedKeys = new List<string>(acceptedTerms.Split(SEPARATOR));
 
                     if (acceptedKeys != null && acceptedKeys.Contains(ActiveEquipmentID))
                         _showTerms = false;
