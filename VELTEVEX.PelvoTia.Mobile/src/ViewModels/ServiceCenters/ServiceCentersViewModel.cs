@@ -23,7 +23,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
         /// ARGB hex: the leading E5 is a mostly opaque alpha over black, used behind the map detail
         /// overlay.
         /// </summary>
-        private readonly Color MAP_OVERVIEW_BACKGROUND_COLOR = Color.FromHex("#E5000000");
+        private readonly Color MAP_OVERLAY_BACKGROUND_COLOR = Color.FromHex("#E5000000");
 
         #endregion
 
@@ -71,7 +71,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
 
         public Color MapOverlayBackgroundColor
         {
-            get { return MAP_OVERVIEW_BACKGROUND_COLOR; }
+            get { return MAP_OVERLAY_BACKGROUND_COLOR; }
         }
         public bool MapsEnabled
         {
