@@ -120,8 +120,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Security
             // stored.
             payload["accepted_tou"] = Settings.AcceptedTOU ?? DateTime.Now;
 
-            var user = await _mobileServiceClient.LoginAsync("veltevex", payload);
-            return user;
+            return await _mobileServiceClient.LoginAsync("veltevex", payload);
         }
 
         public async Task LogoutAsync()

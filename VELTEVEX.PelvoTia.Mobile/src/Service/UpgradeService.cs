@@ -88,8 +88,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Service
             var legacyEquipment = await GrabLegacyItem();
             if (legacyEquipment != null)
             {
-                var newEquipment = await ConvertToNew(legacyEquipment);
-                return newEquipment;
+                return await ConvertToNew(legacyEquipment);
             }
             return null;
         }

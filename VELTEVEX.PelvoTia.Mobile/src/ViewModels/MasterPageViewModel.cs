@@ -332,8 +332,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels
                 {
                     // The label text is built from UserId as read on the calling thread, before
                     // the dispatch.
-                    var label = "Logged in as: " + currentUser;
-                    LoggedInLabel = label;
+                    LoggedInLabel = "Logged in as: " + currentUser;
                     LoggedInLabelIsVisible = true;
                 });
             }

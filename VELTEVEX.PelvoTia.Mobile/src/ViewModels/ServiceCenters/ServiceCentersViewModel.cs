@@ -247,8 +247,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
                     var geocoder = new Geocoder();
                     // The zip code alone is geocoded to center the map. If it yields no position,
                     // MapCenterLatitude and MapCenterLongitude stay null.
-                    var positionForAddress = await geocoder.GetPositionsForAddressAsync(zipCode);
-                    var positions = positionForAddress;
+                    var positions = await geocoder.GetPositionsForAddressAsync(zipCode);
                     if (positions != null && positions.Any())
                     {
                         var firstPosition = positions.First();
@@ -341,8 +340,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
         {
             // The phone number is shown as the alert title, and the dial happens only when the
             // user confirms.
-            bool result = await ConfirmAlert(currentServiceCenter.PhoneNumber, null, Globalization.Translate("Button_Call"), Globalization.Translate("Button_Cancel"));
-            if (result)
+            if (await ConfirmAlert(currentServiceCenter.PhoneNumber, null, Globalization.Translate("Button_Call"), Globalization.Translate("Button_Cancel")))
             {
                 // The number is used raw in the tel: URI; spaces or other characters in it are not
                 // escaped.
