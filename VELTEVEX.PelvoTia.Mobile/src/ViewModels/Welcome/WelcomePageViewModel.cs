@@ -177,7 +177,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
         public async Task Login()
         {
             // Android shows the loading dialog before sign-in starts, while iOS shows it only
-            // after LoginAsync returns (line 182). Both paths end at the HideLoadingDialog call
+            // after LoginAsync returns. Both paths end at the HideLoadingDialog call
             // below.
             if (Device.OS == TargetPlatform.Android)
                 ShowLoadingDialog();
