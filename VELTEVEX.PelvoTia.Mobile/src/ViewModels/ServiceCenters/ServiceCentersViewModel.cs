@@ -23,7 +23,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
         /// ARGB hex: the leading E5 is a mostly opaque alpha over black, used behind the map detail
         /// overlay.
         /// </summary>
-        private readonly Color MAP_OVERVIEW_BACKGROUND_COLOR = Color.FromHex("#E5000000");
+        private readonly Color MAP_OVERLAY_BACKGROUND_COLOR = Color.FromHex("#E5000000");
 
         #endregion
 
@@ -71,7 +71,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
 
         public Color MapOverlayBackgroundColor
         {
-            get { return MAP_OVERVIEW_BACKGROUND_COLOR; }
+            get { return MAP_OVERLAY_BACKGROUND_COLOR; }
         }
         public bool MapsEnabled
         {
@@ -247,8 +247,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
                     var geocoder = new Geocoder();
                     // The zip code alone is geocoded to center the map. If it yields no position,
                     // MapCenterLatitude and MapCenterLongitude stay null.
-                    var positionForAddress = await geocoder.GetPositionsForAddressAsync(zipCode);
-                    var positions = positionForAddress;
+                    var positions = await geocoder.GetPositionsForAddressAsync(zipCode);
                     if (positions != null && positions.Any())
                     {
                         var firstPosition = positions.First();
@@ -341,8 +340,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.ServiceCenters
         {
             // The phone number is shown as the alert title, and the dial happens only when the
             // user confirms.
-            bool result = await ConfirmAlert(currentServiceCenter.PhoneNumber, null, Globalization.Translate("Button_Call"), Globalization.Translate("Button_Cancel"));
-            if (result)
+            if (await ConfirmAlert(currentServiceCenter.PhoneNumber, null, Globalization.Translate("Button_Call"), Globalization.Translate("Button_Cancel")))
             {
                 // The number is used raw in the tel: URI; spaces or other characters in it are not
                 // escaped.

@@ -101,12 +101,12 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
             welcomeText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
             welcomeText.Spans.Add(new Span { Text = " " + Globalization.Translate("WelcPage_WelcomeParagraphText") });
 
-            var specifyCutText = new FormattedString();
+            var howItWorksText = new FormattedString();
             // A trailing space separates the start text from the bold app name. The end text
             // carries its own leading space.
-            specifyCutText.Spans.Add(new Span { Text = Globalization.Translate("WelcPage_HowItWorksTextStart") + " " });
-            specifyCutText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
-            specifyCutText.Spans.Add(new Span { Text = " " + Globalization.Translate("WelcPage_HowItWorksTextEnd") });
+            howItWorksText.Spans.Add(new Span { Text = Globalization.Translate("WelcPage_HowItWorksTextStart") + " " });
+            howItWorksText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
+            howItWorksText.Spans.Add(new Span { Text = " " + Globalization.Translate("WelcPage_HowItWorksTextEnd") });
 
             var easyMaintenanceText = new FormattedString();
             easyMaintenanceText.Spans.Add(new Span { Text = Globalization.Translate("Common_PelvoTia"), FontAttributes = FontAttributes.Bold, FontSize = 12 });
@@ -141,7 +141,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
             pages.Add(new WelcomeViewModel
             {
                 Title = Globalization.Translate("WelcPage_HowItWorks"),
-                Text = specifyCutText,
+                Text = howItWorksText,
                 IsLoginVisible = false,
             });
 
@@ -177,7 +177,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
         public async Task Login()
         {
             // Android shows the loading dialog before sign-in starts, while iOS shows it only
-            // after LoginAsync returns (line 182). Both paths end at the HideLoadingDialog call
+            // after LoginAsync returns. Both paths end at the HideLoadingDialog call
             // below.
             if (Device.OS == TargetPlatform.Android)
                 ShowLoadingDialog();
@@ -220,7 +220,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                 {
                     // The returned flag later picks the start page, CubHome or MyEquipmentNav. Set
                     // must finish before the nav refresh and alert start that follow.
-                    var isCubCart = await _activeEquipmentHelper.Set(false);
+                    var hasActiveEquipment = await _activeEquipmentHelper.Set(false);
 
                     NavigationService.RefreshNav();
                     MessagingCenter.Send(this, "Update Flyout Nav With Authentication");
@@ -236,7 +236,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
                     }
                     else
                     {
-                        NavigationService.NavigateMenu(isCubCart ? MenuType.CubHome : MenuType.MyEquipmentNav);
+                        NavigationService.NavigateMenu(hasActiveEquipment ? MenuType.CubHome : MenuType.MyEquipmentNav);
                     }
                 }
                 catch (Exception e)
@@ -285,7 +285,7 @@ namespace VELTEVEX.PelvoTia.Mobile.ViewModels.Welcome
         /// <summary>
         /// Any status other than NotReachable counts as having an internet connection.
         /// </summary>
-        public bool InternetConnectionAccessable => _network.InternetConnectionStatus() != NetworkStatus.NotReachable;
+        public bool InternetConnectionAccessible => _network.InternetConnectionStatus() != NetworkStatus.NotReachable;
     }
 
     public class WelcomeViewModel : WelcomeBaseViewModel
