@@ -282,9 +282,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
 				HorizontalOptions = LayoutOptions.FillAndExpand
 			};
 			instructionsCarousel.SetBinding(ItemsView.ItemsSourceProperty, "StepByStepInstructions");
-			var stepByStepLoader = new StepByStepTemplateLoader { root = this };
+			var stepByStepLoader = new StepByStepTemplateLoader { page = this };
 			var stepByStepTemplate = new DataTemplate(stepByStepLoader.LoadDataTemplate);
-			stepByStepLoader.parentValues = new object[] { stepByStepTemplate, instructionsCarousel, stepByStepPanel, ContainerLayout, this };
+			stepByStepLoader.parents = new object[] { stepByStepTemplate, instructionsCarousel, stepByStepPanel, ContainerLayout, this };
 			instructionsCarousel.ItemTemplate = stepByStepTemplate;
 			stepByStepPanel.Children.Add(instructionsCarousel);
 			ContainerLayout.Children.Add(stepByStepPanel);
@@ -329,9 +329,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
 			};
 			VideoList.SetBinding(ListView.ItemsSourceProperty, "DiyVideos");
 			VideoList.SetBinding(VisualElement.IsVisibleProperty, "MultiVideoVisibility");
-			var videoLoader = new VideoTemplateLoader { root = this };
+			var videoLoader = new VideoTemplateLoader { page = this };
 			var videoTemplate = new DataTemplate(videoLoader.LoadDataTemplate);
-			videoLoader.parentValues = new object[] { videoTemplate, VideoList, VideoTab, ContainerLayout, this };
+			videoLoader.parents = new object[] { videoTemplate, VideoList, VideoTab, ContainerLayout, this };
 			VideoList.ItemTemplate = videoTemplate;
 			VideoTab.Children.Add(VideoList);
 			ContainerLayout.Children.Add(VideoTab);
@@ -364,9 +364,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
 				RowHeight = 150
 			};
 			PartsListView.SetBinding(ListView.ItemsSourceProperty, "PartsList");
-			var partLoader = new PartTemplateLoader { root = this };
+			var partLoader = new PartTemplateLoader { page = this };
 			var partTemplate = new DataTemplate(partLoader.LoadDataTemplate);
-			partLoader.parentValues = new object[] { partTemplate, PartsListView, partsContent, PartsTab, ContainerLayout, this };
+			partLoader.parents = new object[] { partTemplate, PartsListView, partsContent, PartsTab, ContainerLayout, this };
 			PartsListView.ItemTemplate = partTemplate;
 			partsContent.Children.Add(PartsListView);
 
@@ -557,24 +557,24 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
 
         private sealed class StepByStepTemplateLoader
         {
-            internal object[] parentValues;
-            internal DiyPage root;
+            internal object[] parents;
+            internal DiyPage page;
 
-            internal object LoadDataTemplate() => root.CreateStepView();
+            internal object LoadDataTemplate() => page.CreateStepView();
         }
 
         private sealed class VideoTemplateLoader
         {
-            internal object[] parentValues;
-            internal DiyPage root;
+            internal object[] parents;
+            internal DiyPage page;
 
             internal object LoadDataTemplate() => CreateVideoItemTemplate().CreateContent();
         }
 
         private sealed partial class PartTemplateLoader
         {
-            internal object[] parentValues;
-            internal DiyPage root;
+            internal object[] parents;
+            internal DiyPage page;
 
             #region Methods
 
@@ -700,10 +700,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
             private object FindResource(string key)
             {
                 object value;
-                // Resources are searched in parentValues order, and the first dictionary holding
+                // Resources are searched in the order of parents, and the first dictionary holding
                 // the key wins; an element contributes its Resources, and a bare
                 // ResourceDictionary is searched as is.
-                foreach (object parent in parentValues)
+                foreach (object parent in parents)
                 {
                     VisualElement element = parent as VisualElement;
                     ResourceDictionary resources = element != null ? element.Resources : parent as ResourceDictionary;
@@ -728,7 +728,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
             {
                 // Parents that are not bindable objects have no name scope and are skipped; the
                 // first scope that knows the name supplies the reference.
-                foreach (object parent in parentValues)
+                foreach (object parent in parents)
                 {
                     BindableObject bindable = parent as BindableObject;
                     if (bindable == null)

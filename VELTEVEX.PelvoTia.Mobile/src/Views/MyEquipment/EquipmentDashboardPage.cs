@@ -251,8 +251,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 
             var itemTemplateLoader = new AlertItemTemplateLoader();
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, alertList, alertSection, rootLayout, this };
-            itemTemplateLoader.root = this;
+            itemTemplateLoader.parents = new object[] { itemTemplate, alertList, alertSection, rootLayout, this };
+            itemTemplateLoader.page = this;
             alertList.ItemTemplate = itemTemplate;
 
             alertSection.Children.Add(alertList);
@@ -528,10 +528,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
         /// <summary>Makes the alert list's cells from the page's maintenance template.</summary>
         private class AlertItemTemplateLoader
         {
-            internal object[] parentValues;
-            internal EquipmentDashboardPage root;
+            internal object[] parents;
+            internal EquipmentDashboardPage page;
 
-            internal object LoadDataTemplate() => root.LoadMaintenanceTemplate();
+            internal object LoadDataTemplate() => page.LoadMaintenanceTemplate();
         }
 		}
 }
