@@ -420,7 +420,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
 		/// </summary>
 		private static string Translate(string key)
 		{
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+			return (string)new TranslateExtension { Text = key }.ProvideValue(null);
 		}
 
         /// <summary>
@@ -694,7 +694,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.DIY
                 extension.Text = key;
                 // ProvideValue is called with no service provider, so the lookup depends on the
                 // key alone.
-                return ((Xamarin.Forms.Xaml.IMarkupExtension)extension).ProvideValue(null);
+                return extension.ProvideValue(null);
             }
 
             private object FindResource(string key)

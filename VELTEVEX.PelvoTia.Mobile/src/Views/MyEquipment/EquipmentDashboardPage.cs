@@ -186,7 +186,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
             Grid.SetColumn(hoursRunView, 2);
             hoursRunView.Content = new Label
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Dashboard_HoursRunText" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "Dashboard_HoursRunText" }.ProvideValue(null),
                 FontSize = 12,
                 TextColor = (Color)Application.Current.Resources["mainTextColor"],
                 FontAttributes = FontAttributes.Bold,
@@ -400,7 +400,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
                 Padding = new OnPlatform<Thickness> { iOS = new Thickness(-12, 0, 0, 0) },
                 Content = new Label
                 {
-                    Text = (string)((IMarkupExtension)new TranslateExtension { Text = "EquipDashPage_HoursAbbreviation" }).ProvideValue(null),
+                    Text = (string)new TranslateExtension { Text = "EquipDashPage_HoursAbbreviation" }.ProvideValue(null),
                     FontSize = 16,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = mainColor,

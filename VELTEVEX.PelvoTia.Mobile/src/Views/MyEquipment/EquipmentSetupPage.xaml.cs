@@ -217,7 +217,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
         {
             // ProvideValue is given no service provider, so TranslateExtension must not depend on
             // one.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private T FindResource<T>(string key)

@@ -169,7 +169,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.User
         private static string Translate(string key)
         {
             // Calls the markup extension directly with no service provider, outside XAML.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T GetResource<T>(string key)
