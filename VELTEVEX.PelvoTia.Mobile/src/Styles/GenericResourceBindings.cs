@@ -16,7 +16,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Styles
         /// change the other.
         /// </summary>
         public const string SECONDARY_COLOR_HEX_CODE = "#EFEFEF";
-        public const string IMMUTIAHBLE_ENTRY_BACKGROUND_HEX_CODE = "#f2f2f2";
+        public const string IMMUTABLE_ENTRY_BACKGROUND_HEX_CODE = "#f2f2f2";
 
         private IDictionary<string, object> _styleDictionary = new Dictionary<string, object>();
 
@@ -38,7 +38,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Styles
             var mainTextColor = Color.Black;
             var secondaryTextColor = Color.White;
             var entryBackgroundColor = Color.White;
-            var immutableEntryBackgroundColor = Color.FromHex(IMMUTIAHBLE_ENTRY_BACKGROUND_HEX_CODE);
+            var immutableEntryBackgroundColor = Color.FromHex(IMMUTABLE_ENTRY_BACKGROUND_HEX_CODE);
             var errorTextColor = Color.Red;
             var darkHeaderColor = Color.FromHex("#3A3838");
             

@@ -10,7 +10,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 	{
 		BleConnectionViewModel _viewModel;
 
-		public BleConnectionPage (VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarkertBle, bool isUpdate)
+		public BleConnectionPage (VELTEVEX.Connect.Mobile.Models.MyEquipment equipment, bool isAfterMarketBle, bool isUpdate)
 		{
 			InitializeComponent ();
 
@@ -18,7 +18,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 			// Item buttons reach ConnectionButtonCommand through this page-level BindingContext.
 			this.BindingContext = _viewModel;
 			_viewModel.Equipment = equipment;
-			_viewModel.IsAfterMarketBle = isAfterMarkertBle;
+			_viewModel.IsAfterMarketBle = isAfterMarketBle;
 			_viewModel.IsUpdate = isUpdate;
 
 		}
