@@ -62,8 +62,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Styles
         /// </summary>
         private static string GetVariableName(Expression<Func<Style>> expression)
         {
-            var test = expression.Body as MemberExpression;
-            return test.Member.Name;
+            return (expression.Body as MemberExpression).Member.Name;
         }
     }
 }
