@@ -211,14 +211,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
 
                 grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
-                ContentView contentView = new ContentView { Padding = new Thickness(10, 0, 0, 0) };
+                ContentView nameView = new ContentView { Padding = new Thickness(10, 0, 0, 0) };
                 Label nameLabel = new Label { FontSize = 12, TextColor = (Color)Resources["mainTextColor"], VerticalOptions = LayoutOptions.Center
                 , HorizontalOptions = LayoutOptions.Start };
                 // The path goes through MaintenanceType; if that is null the label stays empty.
                 nameLabel.SetBinding(Label.TextProperty, "MaintenanceType.MaintenanceName");
-                contentView.Content = nameLabel;
+                nameView.Content = nameLabel;
 
-                grid.Children.Add(contentView, 0, 0);
+                grid.Children.Add(nameView, 0, 0);
 
                 StackLayout stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.CenterAndExpand };
 
@@ -231,21 +231,21 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
 
                 grid.Children.Add(stackLayout, 1, 0);
 
-                ContentView contentView1 = new ContentView() { Padding = new Thickness(0, 0, 0, 0) };
+                ContentView dateView = new ContentView() { Padding = new Thickness(0, 0, 0, 0) };
                 Label dateLabel = new Label { FontSize = 12, TextColor = (Color)Resources["mainTextColor"], VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.End };
                 // The fixed month/day/year pattern ignores the device culture.
                 dateLabel.SetBinding(Label.TextProperty, "DateEntered", stringFormat: "{0:MM/dd/yyyy}");
-                contentView1.Content = dateLabel;
-                grid.Children.Add(contentView1, 2, 0);
+                dateView.Content = dateLabel;
+                grid.Children.Add(dateView, 2, 0);
 
-                ContentView contentView2 = new ContentView { Padding = new Thickness(0, 0, 10, 0) };
+                ContentView dropdownView = new ContentView { Padding = new Thickness(0, 0, 10, 0) };
                 CachedImage dropdownImage = new CachedImage { DownsampleToViewSize = true, HeightRequest = 10, WidthRequest = 10, HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center };
                 // Binds to the property named "DropbownImage" exactly as spelled, so the bound
                 // item must expose that name.
                 dropdownImage.SetBinding(CachedImage.SourceProperty, "DropbownImage");
-                contentView2.Content = dropdownImage;
-                grid.Children.Add(contentView2, 3, 0);
+                dropdownView.Content = dropdownImage;
+                grid.Children.Add(dropdownView, 3, 0);
 
                 StackLayout cellLayout = new StackLayout();
                 cellLayout.Children.Add(grid);
