@@ -61,9 +61,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    // maintAg is hidden before the panel slides in, but shown again only after the
+                    // maintLog is hidden before the panel slides in, but shown again only after the
                     // slide-out finishes, so the two never appear together.
-                    maintAg.IsVisible = false;
+                    maintLog.IsVisible = false;
                     ArrowTapped(sender, e);
 
                     await Task.WhenAll(
@@ -81,7 +81,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
                     await Task.WhenAll(
                         MaintFilter.TranslateTo(0, Height, 750, Easing.CubicInOut),
                         MaintFilter.FadeTo(0, 750, Easing.CubicIn));
-                    maintAg.IsVisible = true;
+                    maintLog.IsVisible = true;
                 });
             }
         }
@@ -256,10 +256,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
 
         Grid PickerGrid;
         StackLayout MaintFilter;
-        StackLayout maintAg;
+        StackLayout maintLog;
 
         /// <summary>
-        /// Builds the page in code: the filter header (PickerGrid), the log (maintAg: column
+        /// Builds the page in code: the filter header (PickerGrid), the log (maintLog: column
         /// captions and the records list) and the filter panel (MaintFilter) that replaces it.
         /// </summary>
         private void InitializeComponent()
@@ -284,7 +284,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             var records = new ListView { ItemTemplate = LoadDataTemplate(), RowHeight = 45, BackgroundColor = Color.Transparent };
             records.SetBinding(ListView.ItemsSourceProperty, "MaintenanceRecords");
             records.SetBinding(ListView.SelectedItemProperty, "SelectedRecord");
-            maintAg = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { captions, records } };
+            maintLog = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { captions, records } };
 
             var filters = new ListView { ItemTemplate = new DataTemplate(LoadFilterTemplate), RowHeight = 60 };
             filters.SetBinding(ListView.ItemsSourceProperty, "FilterItems");
@@ -294,7 +294,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             MaintFilter = new StackLayout { Opacity = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { filters } };
             MaintFilter.SetBinding(IsVisibleProperty, "FilterShowing");
 
-            Content = new StackLayout { Spacing = 0, Children = { PickerGrid, maintAg, MaintFilter } };
+            Content = new StackLayout { Spacing = 0, Children = { PickerGrid, maintLog, MaintFilter } };
         }
     }
 }
