@@ -77,15 +77,15 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             _viewModel.SliderValueCallback += ResetHoursSlider_ValueBeingSet;
             ResetHoursSlider.ValueChanged -= ResetHoursSlider_ValueChanged;
             ResetHoursSlider.ValueChanged += ResetHoursSlider_ValueChanged;
-            _viewModel.HyperLinkTappedCallback -= WebView_ShouldStartLoadWithRequest;
-            _viewModel.HyperLinkTappedCallback += WebView_ShouldStartLoadWithRequest;
+            _viewModel.HyperLinkTappedCallback -= DiyLink_Tapped;
+            _viewModel.HyperLinkTappedCallback += DiyLink_Tapped;
             await _viewModel.InitOnAppearing();
         }
 
         protected override async void OnDisappearing()
         {
             base.OnDisappearing();
-            _viewModel.HyperLinkTappedCallback -= WebView_ShouldStartLoadWithRequest;
+            _viewModel.HyperLinkTappedCallback -= DiyLink_Tapped;
             _viewModel.SliderMaxValueCallback -= ResetHoursSlider_ValueMaxBeingSet;
             _viewModel.SliderValueCallback -= ResetHoursSlider_ValueBeingSet;
             ResetHoursSlider.ValueChanged -= ResetHoursSlider_ValueChanged;
@@ -177,7 +177,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
         }
 
         /// <summary>The do-it-yourself link: opens the DIY page of the type for the machine.</summary>
-        async void WebView_ShouldStartLoadWithRequest(MaintenanceType maintenanceType, Equipment equipment)
+        async void DiyLink_Tapped(MaintenanceType maintenanceType, Equipment equipment)
         {
             await Navigation.PushAsync(new DiyPage(maintenanceType, equipment));
         }
