@@ -61,9 +61,9 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    // maintAg is hidden before the panel slides in, but shown again only after the
+                    // maintLog is hidden before the panel slides in, but shown again only after the
                     // slide-out finishes, so the two never appear together.
-                    maintAg.IsVisible = false;
+                    maintLog.IsVisible = false;
                     ArrowTapped(sender, e);
 
                     await Task.WhenAll(
@@ -81,7 +81,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
                     await Task.WhenAll(
                         MaintFilter.TranslateTo(0, Height, 750, Easing.CubicInOut),
                         MaintFilter.FadeTo(0, 750, Easing.CubicIn));
-                    maintAg.IsVisible = true;
+                    maintLog.IsVisible = true;
                 });
             }
         }
@@ -211,14 +211,14 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
 
                 grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
-                ContentView contentView = new ContentView { Padding = new Thickness(10, 0, 0, 0) };
+                ContentView nameView = new ContentView { Padding = new Thickness(10, 0, 0, 0) };
                 Label nameLabel = new Label { FontSize = 12, TextColor = (Color)Resources["mainTextColor"], VerticalOptions = LayoutOptions.Center
                 , HorizontalOptions = LayoutOptions.Start };
                 // The path goes through MaintenanceType; if that is null the label stays empty.
                 nameLabel.SetBinding(Label.TextProperty, "MaintenanceType.MaintenanceName");
-                contentView.Content = nameLabel;
+                nameView.Content = nameLabel;
 
-                grid.Children.Add(contentView, 0, 0);
+                grid.Children.Add(nameView, 0, 0);
 
                 StackLayout stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.CenterAndExpand };
 
@@ -231,21 +231,21 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
 
                 grid.Children.Add(stackLayout, 1, 0);
 
-                ContentView contentView1 = new ContentView() { Padding = new Thickness(0, 0, 0, 0) };
+                ContentView dateView = new ContentView() { Padding = new Thickness(0, 0, 0, 0) };
                 Label dateLabel = new Label { FontSize = 12, TextColor = (Color)Resources["mainTextColor"], VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.End };
                 // The fixed month/day/year pattern ignores the device culture.
                 dateLabel.SetBinding(Label.TextProperty, "DateEntered", stringFormat: "{0:MM/dd/yyyy}");
-                contentView1.Content = dateLabel;
-                grid.Children.Add(contentView1, 2, 0);
+                dateView.Content = dateLabel;
+                grid.Children.Add(dateView, 2, 0);
 
-                ContentView contentView2 = new ContentView { Padding = new Thickness(0, 0, 10, 0) };
+                ContentView dropdownView = new ContentView { Padding = new Thickness(0, 0, 10, 0) };
                 CachedImage dropdownImage = new CachedImage { DownsampleToViewSize = true, HeightRequest = 10, WidthRequest = 10, HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center };
                 // Binds to the property named "DropdownImage" exactly as spelled, so the bound
                 // item must expose that name.
                 dropdownImage.SetBinding(CachedImage.SourceProperty, "DropdownImage");
-                contentView2.Content = dropdownImage;
-                grid.Children.Add(contentView2, 3, 0);
+                dropdownView.Content = dropdownImage;
+                grid.Children.Add(dropdownView, 3, 0);
 
                 StackLayout cellLayout = new StackLayout();
                 cellLayout.Children.Add(grid);
@@ -256,10 +256,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
 
         Grid PickerGrid;
         StackLayout MaintFilter;
-        StackLayout maintAg;
+        StackLayout maintLog;
 
         /// <summary>
-        /// Builds the page in code: the filter header (PickerGrid), the log (maintAg: column
+        /// Builds the page in code: the filter header (PickerGrid), the log (maintLog: column
         /// captions and the records list) and the filter panel (MaintFilter) that replaces it.
         /// </summary>
         private void InitializeComponent()
@@ -284,7 +284,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             var records = new ListView { ItemTemplate = LoadDataTemplate(), RowHeight = 45, BackgroundColor = Color.Transparent };
             records.SetBinding(ListView.ItemsSourceProperty, "MaintenanceRecords");
             records.SetBinding(ListView.SelectedItemProperty, "SelectedRecord");
-            maintAg = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { captions, records } };
+            maintLog = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { captions, records } };
 
             var filters = new ListView { ItemTemplate = new DataTemplate(LoadFilterTemplate), RowHeight = 60 };
             filters.SetBinding(ListView.ItemsSourceProperty, "FilterItems");
@@ -294,7 +294,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
             MaintFilter = new StackLayout { Opacity = 0, VerticalOptions = LayoutOptions.FillAndExpand, Children = { filters } };
             MaintFilter.SetBinding(IsVisibleProperty, "FilterShowing");
 
-            Content = new StackLayout { Spacing = 0, Children = { PickerGrid, maintAg, MaintFilter } };
+            Content = new StackLayout { Spacing = 0, Children = { PickerGrid, maintLog, MaintFilter } };
         }
     }
 }

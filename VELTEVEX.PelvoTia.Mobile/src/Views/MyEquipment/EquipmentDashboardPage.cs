@@ -186,7 +186,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
             Grid.SetColumn(hoursRunView, 2);
             hoursRunView.Content = new Label
             {
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Dashboard_HoursRunText" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "Dashboard_HoursRunText" }.ProvideValue(null),
                 FontSize = 12,
                 TextColor = (Color)Application.Current.Resources["mainTextColor"],
                 FontAttributes = FontAttributes.Bold,
@@ -251,8 +251,8 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
 
             var itemTemplateLoader = new AlertItemTemplateLoader();
             var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, alertList, alertSection, rootLayout, this };
-            itemTemplateLoader.root = this;
+            itemTemplateLoader.parents = new object[] { itemTemplate, alertList, alertSection, rootLayout, this };
+            itemTemplateLoader.page = this;
             alertList.ItemTemplate = itemTemplate;
 
             alertSection.Children.Add(alertList);
@@ -400,7 +400,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
                 Padding = new OnPlatform<Thickness> { iOS = new Thickness(-12, 0, 0, 0) },
                 Content = new Label
                 {
-                    Text = (string)((IMarkupExtension)new TranslateExtension { Text = "EquipDashPage_HoursAbbreviation" }).ProvideValue(null),
+                    Text = (string)new TranslateExtension { Text = "EquipDashPage_HoursAbbreviation" }.ProvideValue(null),
                     FontSize = 16,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = mainColor,
@@ -528,10 +528,10 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MyEquipment
         /// <summary>Makes the alert list's cells from the page's maintenance template.</summary>
         private class AlertItemTemplateLoader
         {
-            internal object[] parentValues;
-            internal EquipmentDashboardPage root;
+            internal object[] parents;
+            internal EquipmentDashboardPage page;
 
-            internal object LoadDataTemplate() => root.LoadMaintenanceTemplate();
+            internal object LoadDataTemplate() => page.LoadMaintenanceTemplate();
         }
 		}
 }
