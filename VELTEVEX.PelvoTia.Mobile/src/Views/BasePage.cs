@@ -33,7 +33,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views
         {
             // The current page on the navigation stack decides, not this instance, so a page that
             // does not derive from BasePage always gets the default back behaviour.
-            if (OverRideBackButton(_navigationService.CurrentNavigation.CurrentPage as BasePage))
+            if (OverridesBackButton(_navigationService.CurrentNavigation.CurrentPage as BasePage))
             {
                 if (_authenticator.IsAuthenticated)
                 {
@@ -53,7 +53,7 @@ namespace VELTEVEX.PelvoTia.Mobile.Views
             
         }
 
-        private bool OverRideBackButton(BasePage CurrentPage)
+        private bool OverridesBackButton(BasePage CurrentPage)
         {
             return CurrentPage?.OverrideBackButton ?? false;
         }
