@@ -241,8 +241,6 @@ namespace VELTEVEX.PelvoTia.Mobile.Views.MaintenanceRecords
                 ContentView dropdownView = new ContentView { Padding = new Thickness(0, 0, 10, 0) };
                 CachedImage dropdownImage = new CachedImage { DownsampleToViewSize = true, HeightRequest = 10, WidthRequest = 10, HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center };
-                // Binds to the property named "DropdownImage" exactly as spelled, so the bound
-                // item must expose that name.
                 dropdownImage.SetBinding(CachedImage.SourceProperty, "DropdownImage");
                 dropdownView.Content = dropdownImage;
                 grid.Children.Add(dropdownView, 3, 0);
